@@ -40,11 +40,13 @@ public class Section : MonoBehaviour
 	{
 		get
 		{
+			this.Process();
 			return this.m_piecesLengths[this.m_piecesLengths.Length - 1];
 		}
 	}
 	public float GetDistance(int p_index)
 	{
+		this.Process();
 		if (p_index < this.m_piecesLengths.Length)
 		{
 			return this.m_piecesLengths[p_index];
@@ -53,6 +55,7 @@ public class Section : MonoBehaviour
 	}
 	public Vector3 GetAtPercent(float percent)
 	{
+		this.Process();
 		return iTween.Interp(this.m_processedPoints, percent);
 	}
 	public Vector3 GetAtPosition(float position)
@@ -75,6 +78,20 @@ public class Section : MonoBehaviour
 			}
 		}
 		return this.GetAtPercent(num2) - this.GetAtPercent(num);
+	}
+	private void Process()
+	{
+		if (this.m_piecesLengths == null)
+		{
+			this.ProcessPath();
+		}
+	}
+	private void Start()
+	{
+		if (this.DoGenerateMesh)
+		{
+			this.GenerateMesh();
+		}
 	}
 	private void ProcessPath()
 	{
@@ -364,6 +381,7 @@ public class Section : MonoBehaviour
 	public void AddNode(Node p_node, int p_position)
 	{
 		this.Nodes = this.AddToArray<Node>(this.Nodes, p_node, p_position);
+		this.m_piecesLengths = null;
 	}
 	[Serializable]
 	public class PathChoiceOverride

@@ -219,7 +219,7 @@ public class CharacterAnimationController : MonoBehaviour {
         {
             if (_spriteAnimation != null)
             {
-                p_result = _spriteAnimation.animation[p_animation].length;
+                p_result = _spriteAnimation.GetAnimation(p_animation).length;
             }
         }
         else

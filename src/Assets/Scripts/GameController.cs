@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq.Expressions;
-using TestPath;
 using System.Collections.Generic;
 
 public class GameController : MonoBehaviour {
@@ -142,6 +141,8 @@ public class GameController : MonoBehaviour {
     void Awake()
     {
         Init();
+        CNGameTracking.Track("PLAY");
+        AchievementController.Activate();
     }
 
     /// <summary>
@@ -388,6 +389,7 @@ public class GameController : MonoBehaviour {
 
     void Update()
     {
+        CNGameTracking.UpdateTimer(Time.deltaTime);
         //cheats
         if (IDKFA)
         {

@@ -27,7 +27,10 @@ public enum GameEventType
     OnHintCooldown = 19,
     OnFBShare = 20,
     OnLevelRestart = 21,
-    OnAny = 23
+    OnAny = 23,
+    All = OnAny,
+    WallFall, MinionKilled, TowerDestroyed, BaseDestroyed, BossKilled, HeroDeath, LevelUp, HeroSwap, GameWon, GameCompleted,
+    TutorialStep, TutorialFinished, Move, TowerRepaired, AchievementUnlocked, SettingsChanged, Score3Stars, SpecialAttack
 }
 
 /// <summary>

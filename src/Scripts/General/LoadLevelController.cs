@@ -57,6 +57,10 @@ public class LoadLevelController : MonoBehaviour
     {
         yield return new WaitForSeconds(InitialDelay);
 
+        TransitionControllerNGUI.FadeOut();
+        while (!TransitionControllerNGUI.IsFadeOutFinished())
+            yield return null;
+
         yield return Application.LoadLevelAsync(m_sceneToLoad);
 
         yield return new WaitForSeconds(FinalDelay);
@@ -67,6 +71,7 @@ public class LoadLevelController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        TransitionControllerNGUI.FadeIn();
         StartCoroutine(LoadSceneCR());
     }
 }

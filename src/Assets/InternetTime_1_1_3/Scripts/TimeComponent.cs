@@ -101,7 +101,15 @@ public class TimeComponent : MonoBehaviour
         request.UserAgent = "Mozilla/5.0 (compatible; MSIE 9.0; Windows NT 6.1; Trident/5.0)";
         request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
 
-        HttpWebResponse result = (HttpWebResponse)request.GetResponse();
+        HttpWebResponse result;
+        try
+        {
+            result = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException)
+        {
+            return; // the request of a destroyed clock, aborted by OnDestroy
+        }
 
         if (!gameObject)
         {

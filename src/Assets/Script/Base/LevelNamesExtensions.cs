@@ -36,7 +36,7 @@ public static class LevelNamesExtensions
 	/// Supply the valid scene name to return a LevelName value.
 	/// </summary>
 	/// <param name="p_sceneName">Valid scene name.</param>
-	public static LevelName GetLevelName(string p_sceneName)
+	public static LevelName GetLevelName(this string p_sceneName)
 	{
 		switch (p_sceneName)
 		{

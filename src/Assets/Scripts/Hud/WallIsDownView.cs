@@ -9,6 +9,11 @@ public class WallIsDownView : MonoBehaviour
 
     #region METHODS
 
+    void Awake()
+    {
+        GameEventController.RegisterForEvent(gameObject, GameEventType.WallFall, "Show");
+    }
+
     public void Show()
     {
         GetComponent<TweenAlpha>().Play(true);

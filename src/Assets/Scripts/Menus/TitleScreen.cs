@@ -14,7 +14,7 @@ public class TitleScreen : MonoBehaviour {
 	#region MonoBehaviour
 
 	void Start () {
-    	
+    	AchievementController.Activate();
 	}
 	
 	#endregion

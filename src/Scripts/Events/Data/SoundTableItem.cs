@@ -6,9 +6,10 @@ using UnityEngine;
 /// </summary>
 public enum SoundType
 {
-    UISFX,
-    GameSFX,
-    Ambience,
+    UI,
+    Effect,
+    Music,
+    VoiceOver,
     None
 }
 

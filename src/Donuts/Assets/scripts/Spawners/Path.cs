@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Path : MonoBehaviour
+{
+	public Section StartSection;
+}

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelTests
+    {
+        private const string Idkfa = "key I;key D;key K;key F;key A;";
+        private static readonly string LevelFive = string.Concat(Enumerable.Repeat("key Space;", 10));
+
+        /// <summary>Starts the level p_scene, closes its intel popups, waits out the countdown, then runs p_commands.</summary>
+        private static string Run(string p_scene, string p_commands)
+        {
+            return Play.Run("--scene " + p_scene, (Intro(p_scene) + p_commands).Split(';'));
+        }
+
+        private static string Intro(string p_scene)
+        {
+            LevelData level = Array.Find(LevelScenes.Levels, p_level => p_level.Scene == p_scene);
+            return (level.Boss ? "wait 10.5;" : "wait 7.5;") + string.Concat(Enumerable.Repeat("click Close;", level.Intel.Length)) + "wait 4;";
+        }
+
+        private static Character[] Characters(string p_name)
+        {
+            return UnityEngine.Object.FindObjectsOfType(typeof(Character)).Cast<Character>().Where(p_character => p_character.name.StartsWith(p_name)).ToArray();
+        }
+
+        /// <summary>What each show printed, in order.</summary>
+        private static string[] Shows(string p_output)
+        {
+            return p_output.Split(new[] { "> show" }, StringSplitOptions.None).Skip(1).ToArray();
+        }
+
+        [Fact]
+        public void ALevelStartsFromTheBattleLogWithItsIntroIntelAndCountdown()
+        {
+            string[] shows = Shows(Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Level1", "click StartBattle", "wait 5", "show",
+                "wait 6", "show", "click Close", "show", "click Close", "wait 1", "show", "wait 3", "show"));
+            Assert.Contains("label Hud/fall_1.1(Clone): FALL 1.1", shows[0]);
+            Assert.Contains("label IntelPopup(Clone)/Title: Melee minion", shows[1]);
+            Assert.Contains("label IntelPopup(Clone)/Title: Ranged minion", shows[2]);
+            Assert.Contains("label numbers/count: 3", shows[3]);
+            Assert.Contains("label numbers/count: GO!", shows[4]);
+            Assert.Equal(GameController.States.Play, GameController.Instance.CurrentState);
+        }
+
+        [Fact]
+        public void WavesWalkThePathsAndFightTheHeroAndTheTowers()
+        {
+            string[] shows = Shows(Run("fall_1.2", "wait 12;show;wait 18"));
+            Assert.Matches(@"character Enemy\w+\(Clone\): health \d+, state CharacterStateMove, at \(-?\d+\.\d, 0\.0, -?[12]", shows[0]);
+            Assert.True(GameController.Instance.EventTracker.MinionsKilled > 0);
+            Assert.True(Characters("TowerRanged3")[0].CurrentStats.Health < 80f);
+        }
+
+        [Fact]
+        public void TheHeroMovesAndAttacksByTaps()
+        {
+            string[] shows = Shows(Run("fall_1.1", "tap 0 2;wait 4.5;show;tap TowerRanged1;wait 14;show"));
+            Assert.Contains("character Mordecai(Clone): health 120, state HeroStateIdle, at (0.0, 0.0, 2.0)", shows[0]);
+            Assert.Contains("character TowerRanged1: health 0, state TowerStateBuilding", shows[1]);
+        }
+
+        [Fact]
+        public void SpecialsUnlockAtLevelsThreeAndFiveAndFire()
+        {
+            string output = Run("fall_1.1", Idkfa + "key Space;key Space;key Space;key Space;key Space;key Space;wait 2;show;click Special2;"
+                + "key Space;key Space;key Space;key Space;wait 2;show;wait 19;click Special1;wait 0.5");
+            Assert.Contains("sprite SpecialHud1/Icon: hud_mordecai_special_01", Shows(output)[0]);
+            Assert.Contains("cannot click Special2: Special2 is disabled", output);
+            Assert.Contains("sprite SpecialHud2/Icon: hud_mordecai_special_02", Shows(output)[1]);
+            Assert.True(GameController.Instance.EventTracker.MinionsKilled >= 2);
+        }
+
+        [Fact]
+        public void TheHeroReturnsToBaseAndSwaps()
+        {
+            string[] shows = Shows(Run("fall_1.1", "tap 0 0;wait 3;click Return;wait 4;show;click Swap;show"));
+            Assert.Contains("character Mordecai(Clone): health 120, state HeroStateIdle, at (-12.0, 0.0, 0.0)", shows[0]);
+            Assert.Contains("character Rigby(Clone)", shows[1]);
+            Assert.DoesNotContain("Mordecai", shows[1]);
+        }
+
+        [Fact]
+        public void ADestroyedTowerIsRebuiltAndADamagedOneRepaired()
+        {
+            string[] shows = Shows(Run("fall_1.2", "tap TowerRanged1;wait 16;click TowerRanged1_button;wait 1;show;wait 10;show;click TowerRanged3_button;show"));
+            Assert.Contains("character TowerRanged(Clone): health 80, state TowerStateActivate, at (5.0, 0.0, 5.0)", shows[0]);
+            Assert.DoesNotContain("character TowerRanged3: health 80,", shows[1]);
+            Assert.Contains("character TowerRanged3: health 80,", shows[2]);
+        }
+
+        [Fact]
+        public void GoalsAdvanceAndTheWallFalls()
+        {
+            string output = Run("fall_1.1", "tap TowerRanged1;wait 14;show;tap TowerRanged2;wait 15;show");
+            Assert.Contains("label texts/mission_steps: 1/2", Shows(output)[0]);
+            Assert.Contains("Activating Secondary Group List!", output);
+            Assert.Contains("WallBlock", Shows(output)[0]);
+            Assert.DoesNotContain("WallBlock", Shows(output)[1]);
+            Assert.True(GoalController.Instance.MainGoal.GoalCompleted);
+            Assert.False(GameController.Instance.WallIsUp);
+        }
+
+        [Fact]
+        public void TheBossChangesPhaseAndSummons()
+        {
+            Session session = new Session(new StringWriter(), "--scene", "fall_1.4");
+            Array.ForEach((Intro("fall_1.4") + Idkfa + LevelFive + "wait 2;tap BossFall;wait 8").Split(';'), session.Execute);
+            Boss boss = (Boss)GameController.Instance.EnemyBase;
+            Assert.Same(boss.BossPhases[0], boss.CurrentPhase);
+            Assert.NotEmpty(Characters("GolemMinion"));
+            Array.ForEach("click Special1;wait 2;click Special2".Split(';'), session.Execute);
+            for (int i = 0; i < 80 && boss.EndAttackSummon; i++)
+            {
+                session.Execute("wait 0.25");
+            }
+            Assert.Same(boss.BossPhases[1], boss.CurrentPhase);
+            Assert.False(boss.EndAttackSummon);
+        }
+
+        [Fact]
+        public void TheLevelIsWonWhenTheBaseOrTheBossFallsAndByTheCheat()
+        {
+            Assert.Contains("Victory!", Run("fall_1.1", Idkfa + "key U;tap EnemyBase;wait 12"));
+            Assert.Equal(1, GameController.Instance.EventTracker.BasesDestroyed);
+            Assert.Contains("Victory!", Run("fall_1.4", Idkfa + "key U;tap BossFall;wait 12"));
+            Assert.Equal(1, GameController.Instance.EventTracker.BossesKilled);
+            Assert.Contains("Victory!", Play.After(Run("fall_1.1", Idkfa + "key V"), "key V"));
+        }
+
+        [Fact]
+        public void TheLevelIsLostWhenTheHeroBaseFallsAndByTheCheat()
+        {
+            Assert.Contains("Defeat!", Run("winter_2.1", "tap -12 -12;wait 80"));
+            Assert.True(GameController.Instance.HeroBase.IsDead());
+            Assert.Contains("Defeat!", Play.After(Run("fall_1.1", Idkfa + "key D"), "key D"));
+        }
+
+        [Fact]
+        public void TheVictoryPopupCountsUpShowsStarsAndTheScoreIsSavedAndSent()
+        {
+            string output = Play.Run("--logged-in --profiles " + Play.Profiles(true, 100), ("wait 3;click Continue;wait 3;click Level1;click StartBattle;wait 4;"
+                + Intro("fall_1.1") + "wait 30;" + Idkfa + "key V;wait 12;show;tap 0 0;show").Split(';'));
+            int score = GameProfileController.Instance.Data.Scores[0];
+            Assert.Contains("label VictoryPopup(Clone)/Time: ", Shows(output)[0]);
+            Assert.DoesNotContain("/Score", Shows(output)[0]);
+            Assert.Contains("sprite VictoryPopup(Clone)/Star1: star_on", Shows(output)[1]);
+            Assert.Contains("label VictoryPopup(Clone)/Score: " + score, Shows(output)[1]);
+            Assert.Contains("label VictoryPopup(Clone)/NewRecord: NEW RECORD!", Shows(output)[1]);
+            Assert.Contains("[page] TopScoresModuleComm.onScore(" + score + ")", output);
+            Assert.Contains("[profile service] stored the profile of player", Play.After(output, "key V"));
+        }
+
+        [Fact]
+        public void NextLevelReplayAndHomeWork()
+        {
+            string[] shows = Shows(Play.Run("--scene fall_1.1", (Idkfa + "key V;wait 5;click Replay;click Yes;wait 1;show;" + Idkfa + "key D;wait 5;click Home;click Yes;wait 1;show").Split(';')));
+            Assert.Contains("scene: fall_1.1", shows[0]);
+            Assert.DoesNotContain("popup:", shows[0]);
+            Assert.Contains("scene: level_selection", shows[1]);
+            string[] last = Shows(Play.Run("--scene winter_2.4", (Idkfa + "key V;wait 5;show;click NextLevel;wait 1;show").Split(';')));
+            Assert.DoesNotContain("Replay", last[0]);
+            Assert.Contains("scene: comic_end_web", last[1]);
+        }
+    }
+}
