@@ -32,14 +32,9 @@ namespace LitJson
             return p_data.m_token.Value<int>();
         }
 
-        public string ToJson()
-        {
-            return m_token.ToString(Formatting.None);
-        }
-
         public override string ToString()
         {
-            return ToJson();
+            return m_token.ToString(Formatting.None);
         }
     }
 
@@ -49,8 +44,7 @@ namespace LitJson
 
         public static string ToJson(object p_object)
         {
-            JsonData data = p_object as JsonData;
-            return data != null ? data.ToJson() : JsonConvert.SerializeObject(p_object, m_settings);
+            return p_object is JsonData ? p_object.ToString() : JsonConvert.SerializeObject(p_object, m_settings);
         }
 
         public static JsonData ToObject(string p_json)
@@ -58,15 +52,11 @@ namespace LitJson
             return new JsonData(JToken.Parse(p_json));
         }
 
-        public static T ToObject<T>(string p_json)
+        public static T ToObject<T>(string p_json) where T : ScriptableObject
         {
-            if (!typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
-            {
-                return JsonConvert.DeserializeObject<T>(p_json, m_settings);
-            }
-            object result = ScriptableObject.CreateInstance(typeof(T));
+            T result = ScriptableObject.CreateInstance<T>();
             JsonConvert.PopulateObject(p_json, result, m_settings);
-            return (T)result;
+            return result;
         }
 
         private class FieldResolver : DefaultContractResolver

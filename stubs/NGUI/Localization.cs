@@ -60,8 +60,6 @@ public class Localization
 
 public class UILocalize : MonoBehaviour
 {
-    public string key;
-
     void Start()
     {
         Localize();
@@ -72,7 +70,7 @@ public class UILocalize : MonoBehaviour
         UILabel label = GetComponent<UILabel>();
         if (label != null)
         {
-            label.text = Localization.Localize(string.IsNullOrEmpty(key) ? label.text : key);
+            label.text = Localization.Localize(label.text);
         }
     }
 }

@@ -3,14 +3,10 @@ using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-    private bool m_isEnabled = true;
-
     public bool isEnabled
     {
-        get { return collider != null ? collider.enabled : m_isEnabled; }
         set
         {
-            m_isEnabled = value;
             if (collider != null)
             {
                 collider.enabled = value;

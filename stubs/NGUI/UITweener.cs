@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen): tweens of position, scale, rotation and alpha over real (unscaled) time.
+// Stand-in for NGUI (Tasharen): tweens over real (unscaled) time of position and alpha (to 1); the scale and rotation ones only keep time.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -45,7 +45,9 @@ public abstract class UITweener : MonoBehaviour
         Sample(m_factor);
     }
 
-    protected abstract void Sample(float p_factor);
+    protected virtual void Sample(float p_factor)
+    {
+    }
 }
 
 public class TweenPosition : UITweener
@@ -61,37 +63,22 @@ public class TweenPosition : UITweener
 
 public class TweenScale : UITweener
 {
-    public Vector3 from = Vector3.one;
-    public Vector3 to = Vector3.one;
-
-    protected override void Sample(float p_factor)
-    {
-        transform.localScale = Vector3.Lerp(from, to, p_factor);
-    }
 }
 
 public class TweenRotation : UITweener
 {
-    public Vector3 from;
-    public Vector3 to;
-
-    protected override void Sample(float p_factor)
-    {
-        transform.localRotation = Quaternion.Euler(Vector3.Lerp(from, to, p_factor));
-    }
 }
 
 public class TweenAlpha : UITweener
 {
     public float from = 1f;
-    public float to = 1f;
 
     protected override void Sample(float p_factor)
     {
         UIWidget widget = GetComponent<UIWidget>();
         if (widget != null)
         {
-            widget.alpha = Mathf.Lerp(from, to, p_factor);
+            widget.alpha = Mathf.Lerp(from, 1f, p_factor);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for NGUI (Tasharen): widgets (labels, sprites with their atlas) and the sprite animation.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -25,37 +24,12 @@ public class UISprite : UIWidget
 
 public class UIAtlas : MonoBehaviour
 {
-    public List<string> spriteList = new List<string>();
 }
 
+// No atlas here holds the frames to flip through.
 public class UISpriteAnimation : MonoBehaviour
 {
-    public int framesPerSecond = 30;
-    public string namePrefix = "";
-    public bool loop = true;
-
-    private float m_time;
-
-    void Update()
-    {
-        UISprite sprite = GetComponent<UISprite>();
-        if (sprite == null || sprite.atlas == null)
-        {
-            return;
-        }
-        List<string> frames = sprite.atlas.spriteList.FindAll(p_name => p_name.StartsWith(namePrefix));
-        if (frames.Count == 0)
-        {
-            return;
-        }
-        frames.Sort();
-        m_time += Time.deltaTime;
-        int frame = (int)(m_time * framesPerSecond);
-        sprite.spriteName = frames[loop ? frame % frames.Count : Mathf.Min(frame, frames.Count - 1)];
-    }
-
     public void Reset()
     {
-        m_time = 0f;
     }
 }

@@ -8,19 +8,12 @@ namespace Site
     public class Page
     {
         public string TEGid;
-        public string AuthId;
-        public string AuthPass;
         private TextWriter m_output;
 
         public Page(TextWriter p_output, bool p_loggedIn)
         {
             m_output = p_output;
-            if (p_loggedIn)
-            {
-                TEGid = "player";
-                AuthId = "1001";
-                AuthPass = "secret";
-            }
+            TEGid = p_loggedIn ? "player" : null;
         }
 
         public void Call(string p_function, object[] p_args)
@@ -41,8 +34,8 @@ namespace Site
                     answer = logged ? "AUTHORIZED" : "AUTHORIZED_FAILED";
                     break;
                 case "readCookie":
-                    string name = p_args[3] is string[] names ? names[0] : (string)p_args[3];
-                    answer = name + "=" + (name == "TEGid" ? TEGid : name == "authid" ? AuthId : AuthPass);
+                    string name = ((string[])p_args[3])[0];
+                    answer = name + "=" + (!logged ? null : name == "TEGid" ? TEGid : name == "authid" ? "1001" : "secret");
                     break;
             }
             GameObject.Find((string)p_args[0]).SendMessage((string)p_args[1], answer);

@@ -14,7 +14,7 @@ namespace Site
 {
     public static class ProfileService
     {
-        public const string Url = "http://127.0.0.1:47611/profile/"; // as config.xml names it
+        private const string Url = "http://127.0.0.1:47611/profile/"; // as config.xml names it
         private static readonly object m_lock = new object();
         private static Dictionary<string, KeyValuePair<int, string>> m_profiles;
         private static Page m_page;
@@ -43,6 +43,7 @@ namespace Site
                     context.Response.Close();
                 }
             }) { IsBackground = true }.Start();
+            WebRequest.DefaultWebProxy = null; // read now, not by the game's thread that TimeComponent aborts mid-way
             WebRequest.RegisterPrefix(p_prefix, new Route(url));
         }
 

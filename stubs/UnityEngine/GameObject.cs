@@ -20,10 +20,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string p_name)
         {
             name = p_name;
@@ -39,7 +35,6 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public bool activeInHierarchy
         {
@@ -80,16 +75,11 @@ namespace UnityEngine
 
         public static GameObject Find(string p_name)
         {
-            string[] parts = p_name.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (GameObject go in Host.s_objects)
             {
-                if (go.name == parts[0] && Host.IsLive(go))
+                if (go.name == p_name && Host.IsLive(go))
                 {
-                    Transform t = parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
-                    if ((object)t != null && t.gameObject.activeInHierarchy)
-                    {
-                        return t.gameObject;
-                    }
+                    return go;
                 }
             }
             return null;
@@ -102,12 +92,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in p_type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
+                if (GetComponent(r.m_Type0) == null)
                 {
-                    if (t != null && !t.IsAbstract && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(r.m_Type0);
                 }
             }
             Component c = Host.NewComponent(this, p_type);
@@ -182,7 +169,6 @@ namespace UnityEngine
         #endregion
 
         #region Messages
-        public void SendMessage(string p_method) { SendMessage(p_method, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string p_method, object p_value) { SendMessage(p_method, p_value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string p_method, SendMessageOptions p_options) { SendMessage(p_method, null, p_options); }
 
@@ -222,16 +208,14 @@ namespace UnityEngine
         public Collider collider { get { return m_gameObject.collider; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
         public Animation animation { get { return m_gameObject.animation; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
+        public AudioSource audio { get { return m_gameObject.GetComponent<AudioSource>(); } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type p_type) { return m_gameObject.GetComponent(p_type); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool p_includeInactive) { return m_gameObject.GetComponentsInChildren<T>(p_includeInactive); }
-        public void SendMessage(string p_method) { m_gameObject.SendMessage(p_method); }
-        public void SendMessage(string p_method, object p_value) { m_gameObject.SendMessage(p_method, p_value); }
+        public void SendMessage(string p_method) { m_gameObject.SendMessage(p_method, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string p_method, SendMessageOptions p_options) { m_gameObject.SendMessage(p_method, p_options); }
         public void SendMessage(string p_method, object p_value, SendMessageOptions p_options) { m_gameObject.SendMessage(p_method, p_value, p_options); }
     }
@@ -282,11 +266,6 @@ namespace UnityEngine
             Host.s_invokes.Add(new Host.Timed { Target = this, Method = p_method, Time = Time.time + p_time });
         }
 
-        public void CancelInvoke()
-        {
-            Host.s_invokes.RemoveAll(i => i.Target == this);
-        }
-
         public void CancelInvoke(string p_method)
         {
             Host.s_invokes.RemoveAll(i => i.Target == this && i.Method == p_method);
@@ -311,13 +290,12 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_owner;
         readonly IEnumerator m_routine;
         internal bool m_done;
         object m_wait;
-        Coroutine m_waiter;
         float m_until;
         int m_frame;
 
@@ -332,10 +310,6 @@ namespace UnityEngine
             if (m_wait is WaitForEndOfFrame || p_endOfFrame)
             {
                 return p_endOfFrame && m_wait is WaitForEndOfFrame;
-            }
-            if (m_wait is Coroutine)
-            {
-                return ((Coroutine)m_wait).m_done;
             }
             if (m_wait is WWW)
             {
@@ -355,26 +329,13 @@ namespace UnityEngine
                 if (!m_routine.MoveNext())
                 {
                     m_done = true;
-                    if (m_waiter != null && !m_waiter.m_done && !m_owner.m_destroyed)
-                    {
-                        m_waiter.Resume();
-                    }
                     return;
                 }
-                object wait = m_routine.Current;
-                if (wait is IEnumerator)
+                m_wait = m_routine.Current;
+                if (m_wait is WaitForSeconds)
                 {
-                    wait = m_owner.StartCoroutine((IEnumerator)wait);
+                    m_until = Time.time + ((WaitForSeconds)m_wait).m_seconds;
                 }
-                if (wait is Coroutine)
-                {
-                    ((Coroutine)wait).m_waiter = this;
-                }
-                if (wait is WaitForSeconds)
-                {
-                    m_until = Time.time + ((WaitForSeconds)wait).m_seconds;
-                }
-                m_wait = wait;
                 m_frame = Time.frameCount;
             }
             catch (Exception e)

@@ -1,6 +1,5 @@
 // Stand-in for Unity's engine (UnityEngine): the player loop around the scripts (Host), Time, Input, Screen, Application, Resources, Debug.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -129,19 +128,15 @@ namespace UnityEngine
                 if (b.m_enableCalled && !b.m_started && !b.m_destroyed)
                 {
                     b.m_started = true;
-                    IEnumerator routine = Send(b, "Start") as IEnumerator;
-                    if (routine != null)
-                    {
-                        b.StartCoroutine(routine);
-                    }
+                    Send(b, "Start");
                 }
             }
             Run(behaviours, b => b.m_update);
             foreach (Timed i in s_invokes.ToArray())
             {
-                if (i.Time <= Time.time && s_invokes.Remove(i) && !i.Target.m_destroyed && Send(i.Target, i.Method, true) == null)
+                if (i.Time <= Time.time && s_invokes.Remove(i) && !i.Target.m_destroyed)
                 {
-                    Debug.LogError("Trying to Invoke method: " + i.Target.GetType().Name + "." + i.Method + " couldn't be called.");
+                    Send(i.Target, i.Method);
                 }
             }
             RunCoroutines(false);
@@ -260,7 +255,7 @@ namespace UnityEngine
             return c;
         }
 
-        // Delivers Awake/OnEnable to objects that became active, OnDisable to those that stopped being.
+        // Delivers Awake/OnEnable to objects that became active; those that stopped being lose their coroutines.
         internal static void Refresh(GameObject p_go, bool p_children)
         {
             if (s_batch > 0 || p_go.m_destroyed)
@@ -281,20 +276,12 @@ namespace UnityEngine
                         b.m_awoken = true;
                         Send(b, "Awake");
                     }
-                    if (b.enabled && !b.m_enableCalled && !b.m_destroyed && IsLive(p_go))
-                    {
-                        b.m_enableCalled = true;
-                        Send(b, "OnEnable");
-                    }
+                    Enable(b);
                 }
                 else if (b.m_awoken)
                 {
                     s_coroutines.ForEach(r => r.m_done |= r.m_owner == b);
-                    if (b.m_enableCalled)
-                    {
-                        b.m_enableCalled = false;
-                        Send(b, "OnDisable");
-                    }
+                    b.m_enableCalled = false;
                 }
             }
             if (p_children)
@@ -313,15 +300,22 @@ namespace UnityEngine
             {
                 return;
             }
-            if (b.enabled && !b.m_enableCalled && IsLive(b.gameObject))
+            if (b.enabled)
             {
-                b.m_enableCalled = true;
-                Send(b, "OnEnable");
+                Enable(b);
             }
-            else if (!b.enabled && b.m_enableCalled)
+            else
             {
                 b.m_enableCalled = false;
-                Send(b, "OnDisable");
+            }
+        }
+
+        static void Enable(MonoBehaviour p_behaviour)
+        {
+            if (p_behaviour.enabled && !p_behaviour.m_enableCalled && !p_behaviour.m_destroyed && IsLive(p_behaviour.gameObject))
+            {
+                p_behaviour.m_enableCalled = true;
+                Send(p_behaviour, "OnEnable");
             }
         }
 
@@ -347,15 +341,6 @@ namespace UnityEngine
             else if (p_object is Component)
             {
                 components.Add((Component)p_object);
-            }
-            foreach (Component c in components)
-            {
-                MonoBehaviour b = c as MonoBehaviour;
-                if (b != null && b.m_enableCalled)
-                {
-                    b.m_enableCalled = false;
-                    Send(b, "OnDisable");
-                }
             }
             foreach (Component c in components)
             {
@@ -472,27 +457,23 @@ namespace UnityEngine
             return list.Find(m => m.GetParameters().Length == 0) ?? list[0];
         }
 
-        static Action Bind(MonoBehaviour p_target, string p_name)
+        static MethodInfo Parameterless(Object p_target, string p_name)
         {
             List<MethodInfo> list = Methods(p_target.GetType(), p_name);
-            MethodInfo m = list == null ? null : list.Find(x => x.GetParameters().Length == 0);
-            if (m == null)
-            {
-                return null;
-            }
-            if (m.ReturnType == typeof(void))
-            {
-                return (Action)Delegate.CreateDelegate(typeof(Action), p_target, m);
-            }
-            return () => Call(p_target, m, null);
+            return list == null ? null : list.Find(x => x.GetParameters().Length == 0);
         }
 
-        // Calls the parameterless method; returns its result, or p_found when it returns nothing, null when missing.
-        internal static object Send(Object p_target, string p_name, object p_found = null)
+        static Action Bind(MonoBehaviour p_target, string p_name)
         {
-            List<MethodInfo> list = Methods(p_target.GetType(), p_name);
-            MethodInfo m = list == null ? null : list.Find(x => x.GetParameters().Length == 0);
-            return m == null ? null : Call(p_target, m, null) ?? p_found;
+            MethodInfo m = Parameterless(p_target, p_name);
+            return m == null ? null : (Action)Delegate.CreateDelegate(typeof(Action), p_target, m);
+        }
+
+        // Calls the parameterless method; returns its result, null when missing.
+        internal static object Send(Object p_target, string p_name)
+        {
+            MethodInfo m = Parameterless(p_target, p_name);
+            return m == null ? null : Call(p_target, m, null);
         }
 
         internal static object Call(Object p_target, MethodInfo p_method, object[] p_args)
@@ -585,7 +566,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public enum RuntimePlatform
@@ -629,18 +609,16 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string p_path) { return Load(p_path, typeof(Object)); }
-
         // A registered asset, else a text file under Application.dataPath + "/Resources/" (any extension) as a TextAsset.
-        public static Object Load(string p_path, Type p_type)
+        public static Object Load(string p_path)
         {
             Object asset;
-            if (Host.s_resources.TryGetValue(p_path, out asset) && asset != null && p_type.IsInstanceOfType(asset))
+            if (Host.s_resources.TryGetValue(p_path, out asset) && asset != null)
             {
                 return asset;
             }
             string file = Path.Combine(Path.Combine(Host.DataPath ?? "", "Resources"), p_path);
-            if (!p_type.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(Path.GetDirectoryName(file)))
+            if (!Directory.Exists(Path.GetDirectoryName(file)))
             {
                 return null;
             }

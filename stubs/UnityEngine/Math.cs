@@ -16,20 +16,9 @@ namespace UnityEngine
         }
 
         public static Vector2 zero { get { return new Vector2(0, 0); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
 
         public static Vector2 operator +(Vector2 p_a, Vector2 p_b) { return new Vector2(p_a.x + p_b.x, p_a.y + p_b.y); }
-        public static Vector2 operator -(Vector2 p_a, Vector2 p_b) { return new Vector2(p_a.x - p_b.x, p_a.y - p_b.y); }
-        public static Vector2 operator -(Vector2 p_a) { return new Vector2(-p_a.x, -p_a.y); }
         public static Vector2 operator *(Vector2 p_a, float p_d) { return new Vector2(p_a.x * p_d, p_a.y * p_d); }
-        public static Vector2 operator *(float p_d, Vector2 p_a) { return p_a * p_d; }
-        public static Vector2 operator /(Vector2 p_a, float p_d) { return new Vector2(p_a.x / p_d, p_a.y / p_d); }
-        public static bool operator ==(Vector2 p_a, Vector2 p_b) { return (p_a - p_b).sqrMagnitude < 9.99999944E-11f; }
-        public static bool operator !=(Vector2 p_a, Vector2 p_b) { return !(p_a == p_b); }
-        public static implicit operator Vector2(Vector3 p_v) { return new Vector2(p_v.x, p_v.y); }
-        public static implicit operator Vector3(Vector2 p_v) { return new Vector3(p_v.x, p_v.y, 0); }
-        public override bool Equals(object p_other) { return p_other is Vector2 && this == (Vector2)p_other; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
     }
 
@@ -44,10 +33,6 @@ namespace UnityEngine
             z = p_z;
         }
 
-        public Vector3(float p_x, float p_y) : this(p_x, p_y, 0)
-        {
-        }
-
         public float this[int p_index]
         {
             get { return p_index == 0 ? x : p_index == 1 ? y : z; }
@@ -60,7 +45,6 @@ namespace UnityEngine
         public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
         public static Vector3 right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-        public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -85,10 +69,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 p_a, float p_d) { return new Vector3(p_a.x * p_d, p_a.y * p_d, p_a.z * p_d); }
         public static Vector3 operator *(float p_d, Vector3 p_a) { return p_a * p_d; }
         public static Vector3 operator /(Vector3 p_a, float p_d) { return new Vector3(p_a.x / p_d, p_a.y / p_d, p_a.z / p_d); }
-        public static bool operator ==(Vector3 p_a, Vector3 p_b) { return (p_a - p_b).sqrMagnitude < 9.99999944E-11f; }
-        public static bool operator !=(Vector3 p_a, Vector3 p_b) { return !(p_a == p_b); }
-        public override bool Equals(object p_other) { return p_other is Vector3 && this == (Vector3)p_other; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
@@ -120,7 +100,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 p_euler) { return Euler(p_euler.x, p_euler.y, p_euler.z); }
         public static Quaternion Inverse(Quaternion p_q) { return new Quaternion(-p_q.x, -p_q.y, -p_q.z, p_q.w); }
-        public static float Dot(Quaternion p_a, Quaternion p_b) { return p_a.x * p_b.x + p_a.y * p_b.y + p_a.z * p_b.z + p_a.w * p_b.w; }
 
         public Vector3 eulerAngles
         {
@@ -157,28 +136,18 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(u, p_v);
             return p_v + p_q.w * t + Vector3.Cross(u, t);
         }
-
-        public static bool operator ==(Quaternion p_a, Quaternion p_b) { return Dot(p_a, p_b) > 0.999999f; }
-        public static bool operator !=(Quaternion p_a, Quaternion p_b) { return !(p_a == p_b); }
-        public override bool Equals(object p_other) { return p_other is Quaternion && this == (Quaternion)p_other; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2 ^ w.GetHashCode() >> 1; }
-        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
     }
 
     public struct Color
     {
         public float r, g, b, a;
 
-        public Color(float p_r, float p_g, float p_b, float p_a)
+        public Color(float p_r, float p_g, float p_b)
         {
             r = p_r;
             g = p_g;
             b = p_b;
-            a = p_a;
-        }
-
-        public Color(float p_r, float p_g, float p_b) : this(p_r, p_g, p_b, 1f)
-        {
+            a = 1f;
         }
 
         public static Color black { get { return new Color(0, 0, 0); } }
@@ -187,36 +156,28 @@ namespace UnityEngine
         public static Color blue { get { return new Color(0, 0, 1); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
         public static Color cyan { get { return new Color(0, 1, 1); } }
-
-        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
+    // Only GUI.Label takes one, and draws nothing.
     public struct Rect
     {
-        public float x, y, width, height;
-
         public Rect(float p_x, float p_y, float p_width, float p_height)
         {
-            x = p_x;
-            y = p_y;
-            width = p_width;
-            height = p_height;
         }
     }
 
     public struct Bounds
     {
-        public Vector3 center, extents;
+        Vector3 m_center, m_extents;
 
         public Bounds(Vector3 p_center, Vector3 p_size)
         {
-            center = p_center;
-            extents = p_size * 0.5f;
+            m_center = p_center;
+            m_extents = p_size * 0.5f;
         }
 
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
+        public Vector3 min { get { return m_center - m_extents; } }
+        public Vector3 max { get { return m_center + m_extents; } }
         public Vector3 ClosestPoint(Vector3 p_point) { return Vector3.Max(min, Vector3.Min(max, p_point)); }
         public float SqrDistance(Vector3 p_point) { return (ClosestPoint(p_point) - p_point).sqrMagnitude; }
     }
@@ -242,7 +203,6 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / PI;
 
         public static float Abs(float p_f) { return Math.Abs(p_f); }
-        public static int Abs(int p_i) { return Math.Abs(p_i); }
         public static float Sin(float p_f) { return (float)Math.Sin(p_f); }
         public static float Tan(float p_f) { return (float)Math.Tan(p_f); }
         public static float Sqrt(float p_f) { return (float)Math.Sqrt(p_f); }
@@ -253,9 +213,7 @@ namespace UnityEngine
         public static float Min(float p_a, float p_b) { return p_a < p_b ? p_a : p_b; }
         public static int Min(int p_a, int p_b) { return p_a < p_b ? p_a : p_b; }
         public static float Max(float p_a, float p_b) { return p_a > p_b ? p_a : p_b; }
-        public static int Max(int p_a, int p_b) { return p_a > p_b ? p_a : p_b; }
         public static float Clamp(float p_v, float p_min, float p_max) { return p_v < p_min ? p_min : p_v > p_max ? p_max : p_v; }
-        public static int Clamp(int p_v, int p_min, int p_max) { return p_v < p_min ? p_min : p_v > p_max ? p_max : p_v; }
         public static float Clamp01(float p_v) { return Clamp(p_v, 0f, 1f); }
         public static float Lerp(float p_a, float p_b, float p_t) { return p_a + (p_b - p_a) * Clamp01(p_t); }
         public static float Repeat(float p_t, float p_length) { return p_t - Floor(p_t / p_length) * p_length; }
@@ -284,8 +242,5 @@ namespace UnityEngine
             int layer;
             return s_layers.TryGetValue(p_name, out layer) ? layer : -1;
         }
-
-        public static implicit operator int(LayerMask p_mask) { return p_mask.value; }
-        public static implicit operator LayerMask(int p_value) { return new LayerMask { value = p_value }; }
     }
 }

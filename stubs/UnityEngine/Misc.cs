@@ -28,29 +28,21 @@ namespace UnityEngine
     }
 
     // AddComponent adds the required components first.
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Class)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
 
         public RequireComponent(Type p_type)
         {
             m_Type0 = p_type;
         }
-
-        public RequireComponent(Type p_type, Type p_type1)
-        {
-            m_Type0 = p_type;
-            m_Type1 = p_type1;
-        }
     }
 
+    // The keys the game reads, and Escape (the README's example of the Player's key command).
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow
+        Escape, Space, A, D, F, G, I, K, U, V
     }
 
     public enum MeshTopology
@@ -77,13 +69,8 @@ namespace UnityEngine
         [SerializeField]
         Material[] m_materials;
 
-        public Material[] materials
-        {
-            get { return m_materials != null && m_materials.Length > 0 ? m_materials : (m_materials = new[] { new Material() }); }
-            set { m_materials = value; }
-        }
-
-        public Material material { get { return materials[0]; } set { m_materials = new[] { value }; } }
+        public Material[] materials { get { return m_materials != null && m_materials.Length > 0 ? m_materials : (m_materials = new[] { new Material() }); } }
+        public Material material { get { return materials[0]; } }
     }
 
     public class MeshRenderer : Renderer
@@ -98,11 +85,10 @@ namespace UnityEngine
     {
     }
 
+    // Nothing draws its line.
     public class LineRenderer : Renderer
     {
-        public Vector3[] positions = new Vector3[2];
-
-        public void SetPosition(int p_index, Vector3 p_position) { positions[p_index] = p_position; }
+        public void SetPosition(int p_index, Vector3 p_position) { }
     }
 
     public class Mesh : Object
@@ -121,7 +107,7 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
 
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+        public Mesh mesh { set { sharedMesh = value; } }
     }
 
     // Editor drawing: nothing to draw without a screen.

@@ -104,14 +104,7 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject source = p_original as GameObject ?? (p_original is Component ? ((Component)p_original).gameObject : null);
-            if ((object)source == null)
-            {
-                Object copy = (Object)Create(p_original.GetType());
-                CopyFields(p_original, copy, map);
-                copy.name = p_original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = p_original as GameObject ?? ((Component)p_original).gameObject;
             List<Component> pairs = new List<Component>();
             GameObject root = CloneTree(source, null, map, pairs);
             for (int i = 0; i < pairs.Count; i += 2)
@@ -248,8 +241,6 @@ namespace UnityEngine
         {
             ScriptableObject instance = (ScriptableObject)Create(p_type);
             CopyFields(instance, instance, new Dictionary<Object, Object>()); // serialized fields get their defaults: empty arrays
-            Host.Send(instance, "Awake");
-            Host.Send(instance, "OnEnable");
             return instance;
         }
 
@@ -279,6 +270,5 @@ namespace UnityEngine
         }
 
         public string text { get { return m_text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_text); } }
     }
 }

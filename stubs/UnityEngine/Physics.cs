@@ -5,12 +5,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
 
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public abstract Bounds bounds { get; }
         public Vector3 ClosestPointOnBounds(Vector3 p_position) { return bounds.ClosestPoint(p_position); }
 
         // The sphere's radius (and its world center) for sphere colliders, -1 for boxes.
@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
 
         public override Bounds bounds
@@ -58,7 +57,7 @@ namespace UnityEngine
         internal override float Sphere(out Vector3 p_center)
         {
             Vector3 s = transform.lossyScale;
-            p_center = transform.TransformPoint(center);
+            p_center = transform.position;
             return radius * Mathf.Max(Math.Abs(s.x), Mathf.Max(Math.Abs(s.y), Math.Abs(s.z)));
         }
     }

@@ -26,12 +26,11 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale { get { return (object)m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { set { localRotation = Quaternion.Euler(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int p_index) { return m_children[p_index]; }
-        public Transform FindChild(string p_name) { return Find(p_name); }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
         public Transform parent
@@ -76,7 +75,7 @@ namespace UnityEngine
             }
         }
 
-        public Transform Find(string p_name)
+        public Transform FindChild(string p_name)
         {
             Transform t = this;
             foreach (string part in p_name.Split('/'))

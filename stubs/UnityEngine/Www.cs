@@ -72,10 +72,6 @@ namespace UnityEngine
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(m_url);
                 request.Method = p_postData == null ? "GET" : "POST";
-                if (p_postData != null)
-                {
-                    request.ContentType = "application/x-www-form-urlencoded";
-                }
                 foreach (DictionaryEntry h in p_headers ?? new Hashtable())
                 {
                     if (h.Key.ToString() == "Content-Type")

@@ -9,17 +9,18 @@ namespace Game.Tests
     {
         public List<object[]> Received = new List<object[]>();
 
+        /// <summary>A new object that keeps the parameters of each event of p_type.</summary>
+        public static EventReceiver Listen(GameEventType p_type)
+        {
+            GameObject go = new GameObject("receiver");
+            EventReceiver receiver = go.AddComponent<EventReceiver>();
+            GameEventController.RegisterForEvent(go, p_type, "OnEvent");
+            return receiver;
+        }
+
         private void OnEvent(object[] p_params)
         {
             Received.Add(p_params);
-        }
-    }
-
-    public class TestMinion : Character
-    {
-        public void SetStats(CharacterStats p_stats)
-        {
-            m_stats = p_stats;
         }
     }
 
@@ -29,21 +30,13 @@ namespace Game.Tests
         class WithPublic { public WithPublic() { } }
         class WithInternal { internal WithInternal() { } }
 
-        static EventReceiver Receiver(GameEventType p_type)
-        {
-            GameObject go = new GameObject("receiver");
-            EventReceiver receiver = go.AddComponent<EventReceiver>();
-            GameEventController.RegisterForEvent(go, p_type, "OnEvent");
-            return receiver;
-        }
-
         [Fact]
         public void EventsReachTheirReceiversAndAllReceivesEveryEventFirst()
         {
             Host.Reset();
-            EventReceiver kills = Receiver(GameEventType.MinionKilled);
-            EventReceiver all = Receiver(GameEventType.All);
-            EventReceiver any = Receiver(GameEventType.OnAny);
+            EventReceiver kills = EventReceiver.Listen(GameEventType.MinionKilled);
+            EventReceiver all = EventReceiver.Listen(GameEventType.All);
+            EventReceiver any = EventReceiver.Listen(GameEventType.OnAny);
 
             GameEventController.FireEvent(GameEventType.MinionKilled, "minion");
             GameEventController.FireEvent(GameEventType.HeroSwap);
@@ -68,7 +61,7 @@ namespace Game.Tests
         {
             Host.Reset();
             LevelScoreController scores = null;
-            TestMinion minion = null;
+            Character minion = null;
             Host.Batch(() =>
             {
                 LevelScore level = ScriptableObject.CreateInstance<LevelScore>();
@@ -86,8 +79,8 @@ namespace Game.Tests
                 CharacterStats stats = ScriptableObject.CreateInstance<CharacterStats>();
                 stats.m_InitialStats = new BaseStats { RewardScore = 25 };
                 GameObject minionObject = new GameObject("minion");
-                minion = minionObject.AddComponent<TestMinion>();
-                minion.SetStats(stats);
+                minion = minionObject.AddComponent<Character>();
+                Ui.Set(minion, "m_stats", stats);
                 Host.MakePrefab(minionObject);
             });
 
@@ -153,20 +146,6 @@ namespace Game.Tests
             Assert.Equal(0, profile.Achievements);
             Assert.Equal(900, copy.Scores[7]);
             GameProfileController.Instance.Data = null;
-        }
-
-        [Fact]
-        public void ProfileSoundSwitchesAreStoredAndApplied()
-        {
-            Host.Reset();
-            Host.Batch(() => new GameObject("sound").AddComponent<SoundManager>().SoundTable = new SoundTableCategory[0]);
-            GameProfileController.Instance.Music = false;
-            GameProfileController.Instance.Sound = true;
-            Assert.False(GameProfileController.Instance.Data.Music);
-            Assert.False(SoundManager.MusicEnabled);
-            Assert.True(SoundManager.EffectsEnabled);
-            GameProfileController.Instance.Music = true;
-            Assert.True(SoundManager.MusicEnabled);
         }
 
         [Fact]

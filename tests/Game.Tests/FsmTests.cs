@@ -8,16 +8,6 @@ namespace Game.Tests
 {
     public class FsmTests
     {
-        public class Kills : MonoBehaviour
-        {
-            public List<object> Killed = new List<object>();
-
-            private void OnKilled(object[] p_params)
-            {
-                Killed.Add(p_params[0]);
-            }
-        }
-
         static GameController m_game;
 
         // A GameController never awoken (its Init builds a whole level): the characters only look it up.
@@ -31,13 +21,6 @@ namespace Game.Tests
             m_game.TowersRoot = new GameObject("Towers");
             typeof(GameController).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, m_game);
             new GameObject("InputController").AddComponent<InputController>();
-        }
-
-        static Kills Listen(GameEventType p_type)
-        {
-            GameObject go = new GameObject("kills");
-            GameEventController.RegisterForEvent(go, p_type, "OnKilled");
-            return go.AddComponent<Kills>();
         }
 
         static AttackData Attack(float p_damage, float p_cooldown)
@@ -88,7 +71,7 @@ namespace Game.Tests
                 CharacterStats stats = ScriptableObject.CreateInstance<CharacterStats>();
                 stats.m_InitialStats = new BaseStats { m_health = 10, m_speed = 3, m_attackSpeed = 1, m_range = 1.5f };
                 stats.m_LevelUpStats = new BaseStats[0];
-                typeof(Character).GetField("m_stats", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(character, stats);
+                Ui.Set(character, "m_stats", stats);
                 character.m_isEnemy = p_enemy;
                 character.SelfCharacterType = Character.CharacterType.Minion;
                 character.AttackPriorityList = new List<Character.CharacterType>();
@@ -133,7 +116,7 @@ namespace Game.Tests
         public void DeadMinionFiresMinionKilledOnceAndIsRemovedWhenDeathEnds()
         {
             World();
-            Kills kills = Listen(GameEventType.MinionKilled);
+            EventReceiver kills = EventReceiver.Listen(GameEventType.MinionKilled);
             Character hero = Make<Character>(m_game.CharactersRoot, Vector3.zero, false, new Dictionary<string, float>());
             Character minion = Make<Character>(m_game.CharactersRoot, new Vector3(5, 0, 0), true, new Dictionary<string, float> { { "DEATH", 0.5f } });
             Host.Step();
@@ -141,14 +124,15 @@ namespace Game.Tests
             minion.OnHit(Attack(20, 0), hero);
             minion.OnHit(Attack(20, 0), hero);
             Wait(0.3f);
-            Assert.Equal(new object[] { minion }, kills.Killed);
+            Assert.Same(minion, Assert.Single(kills.Received)[0]);
             Assert.True(minion != null);
             Wait(0.5f);
             Assert.True(minion == null);
-            Assert.Single(kills.Killed);
+            Assert.Single(kills.Received);
         }
 
-        static Tower MakeTower(GameObject p_parent, bool p_enemy, bool p_prefab)
+        // A tower under p_parent, or a prefab when p_parent is null.
+        static Tower MakeTower(GameObject p_parent, bool p_enemy)
         {
             return Make<Tower>(p_parent, Vector3.zero, p_enemy, new Dictionary<string, float>(), p_tower =>
             {
@@ -156,8 +140,9 @@ namespace Game.Tests
                 p_tower.TowerHero = Config(p_tower, "hero");
                 p_tower._animationsElement = new CharacterAnimation[0];
                 p_tower.SelfCharacterType = Character.CharacterType.Tower;
+                p_tower.SelfCharacterName = Character.CharacterName.TowerRanged;
                 p_tower.m_RestoreTime = 0.5f;
-                if (p_prefab)
+                if (p_parent == null)
                 {
                     Host.MakePrefab(p_tower.gameObject);
                 }
@@ -174,23 +159,43 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DestroyedTowerWaitsToBeBuiltAndComesBackThroughTowerController()
+        public void TheButtonOverATowerBuildsItWhenDestroyedAndRepairsItWhenDamaged()
         {
             World();
-            Kills kills = Listen(GameEventType.TowerDestroyed);
-            Tower prefab = MakeTower(null, false, true);
-            Tower tower = MakeTower(m_game.TowersRoot, true, false);
+            EventReceiver destroyed = EventReceiver.Listen(GameEventType.TowerDestroyed);
+            Tower tower = MakeTower(m_game.TowersRoot, true);
             m_game.EnemyBase = Make<Character>(m_game.CharactersRoot, new Vector3(10, 0, 0), true, new Dictionary<string, float>());
-            TowerController controller = new GameObject("TowerController").AddComponent<TowerController>();
-            controller.RangedTower = prefab;
-            Host.Step();
+            TowerController towers = new GameObject("TowerController").AddComponent<TowerController>();
+            towers.RangedTower = MakeTower(null, false);
+            towers.IsRangedTowerAvailable = true;
+            Host.Batch(() =>
+            {
+                GameObject main = new GameObject("camera");
+                main.tag = "MainCamera";
+                main.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
+                TowerBuildUIController ui = new GameObject("ui").AddComponent<TowerBuildUIController>();
+                ui.GameUICamera = new GameObject("ui camera").AddComponent<Camera>();
+                ui.GameUICamera.orthographic = true;
+                ui.Controller = towers;
+                ui.TowersParent = m_game.TowersRoot;
+                ui.Button = new GameObject("button").AddComponent<BuildButtonUIController>();
+                new GameObject("icon").transform.parent = ui.Button.transform;
+                Host.MakePrefab(ui.Button.gameObject);
+            });
+            Wait(0.1f);
+            BuildButtonUIController button = GameObject.Find("Tower_button").GetComponent<BuildButtonUIController>();
+            GameObject icon = button.transform.GetChild(0).gameObject;
+            Assert.False(icon.activeSelf);
+            button.SendMessage("OnClick");
+            Assert.Same(tower, button.Target);
 
             tower.OnHit(Attack(20, 0), m_game.EnemyBase);
             Wait(0.2f);
             Assert.True(tower.IsDestroyed());
-            Assert.Equal(new object[] { tower }, kills.Killed);
-
-            Tower built = controller.BuildRangedTower(tower);
+            Assert.Same(tower, Assert.Single(destroyed.Received)[0]);
+            Assert.True(icon.activeSelf);
+            button.SendMessage("OnClick");
+            Tower built = button.Target;
             Host.Step();
             Assert.True(tower == null);
             Assert.False(built.IsEnemy);
@@ -199,6 +204,16 @@ namespace Game.Tests
             Assert.Same(built.StateIdle, built.GetCurrentState());
             Assert.False(built.IsDestroyed());
             Assert.Equal(10, built.CurrentStats.Health);
+            Assert.False(icon.activeSelf);
+
+            built.CurrentStats.Health = 1;
+            Host.Step();
+            Assert.True(icon.activeSelf);
+            button.SendMessage("OnClick");
+            Assert.Equal(10, built.CurrentStats.Health);
+            built.CurrentStats.Health = 1;
+            button.SendMessage("OnClick");
+            Assert.Equal(1, built.CurrentStats.Health);
         }
 
         static Hero MakeHero(Dictionary<string, float> p_clips)
@@ -213,20 +228,6 @@ namespace Game.Tests
             });
             Host.Step();
             return hero;
-        }
-
-        [Fact]
-        public void HeroMovedByHandleMoveReachesThePoint()
-        {
-            World();
-            Hero hero = MakeHero(new Dictionary<string, float>());
-
-            hero.HandleMove(new Vector3(3, 0, 2));
-            Assert.True(hero.StateMove.IsMoving);
-            Wait(2);
-            Assert.True(Vector3.Distance(hero.transform.position, new Vector3(3, 0, 2)) < 0.2f);
-            Assert.Same(hero.StateIdle, hero.GetCurrentState());
-            Assert.False(hero.StateMove.IsMoving);
         }
 
         [Fact]

@@ -2,42 +2,27 @@ using System;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     public class LevelTests
     {
-        private const string Idkfa = "key I;key D;key K;key F;key A;";
         private static readonly string LevelFive = string.Concat(Enumerable.Repeat("key Space;", 10));
-
-        /// <summary>Starts the level p_scene, closes its intel popups, waits out the countdown, then runs p_commands.</summary>
-        private static string Run(string p_scene, string p_commands)
-        {
-            return Play.Run("--scene " + p_scene, (Intro(p_scene) + p_commands).Split(';'));
-        }
-
-        private static string Intro(string p_scene)
-        {
-            LevelData level = Array.Find(LevelScenes.Levels, p_level => p_level.Scene == p_scene);
-            return (level.Boss ? "wait 10.5;" : "wait 7.5;") + string.Concat(Enumerable.Repeat("click Close;", level.Intel.Length)) + "wait 4;";
-        }
 
         private static Character[] Characters(string p_name)
         {
             return UnityEngine.Object.FindObjectsOfType(typeof(Character)).Cast<Character>().Where(p_character => p_character.name.StartsWith(p_name)).ToArray();
         }
 
-        /// <summary>What each show printed, in order.</summary>
-        private static string[] Shows(string p_output)
-        {
-            return p_output.Split(new[] { "> show" }, StringSplitOptions.None).Skip(1).ToArray();
-        }
-
         [Fact]
         public void ALevelStartsFromTheBattleLogWithItsIntroIntelAndCountdown()
         {
-            string[] shows = Shows(Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Level1", "click StartBattle", "wait 5", "show",
-                "wait 6", "show", "click Close", "show", "click Close", "wait 1", "show", "wait 3", "show"));
+            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Level1", "click StartBattle", "wait 5", "show",
+                "wait 6", "show", "click Close", "show", "click Close", "wait 1", "show", "wait 3", "show");
+            string[] shows = Shows(output);
+            Assert.Contains("scene: fall_1.1", shows[0]);
+            Assert.Contains("[page] cnGameTracking(PLAY)", output);
             Assert.Contains("label Hud/fall_1.1(Clone): FALL 1.1", shows[0]);
             Assert.Contains("label IntelPopup(Clone)/Title: Melee minion", shows[1]);
             Assert.Contains("label IntelPopup(Clone)/Title: Ranged minion", shows[2]);
@@ -49,24 +34,23 @@ namespace Game.Tests
         [Fact]
         public void WavesWalkThePathsAndFightTheHeroAndTheTowers()
         {
-            string[] shows = Shows(Run("fall_1.2", "wait 12;show;wait 18"));
+            string[] shows = Shows(Level("fall_1.2", "wait 12;show;wait 18"));
             Assert.Matches(@"character Enemy\w+\(Clone\): health \d+, state CharacterStateMove, at \(-?\d+\.\d, 0\.0, -?[12]", shows[0]);
             Assert.True(GameController.Instance.EventTracker.MinionsKilled > 0);
             Assert.True(Characters("TowerRanged3")[0].CurrentStats.Health < 80f);
         }
 
         [Fact]
-        public void TheHeroMovesAndAttacksByTaps()
+        public void TheHeroMovesByTaps()
         {
-            string[] shows = Shows(Run("fall_1.1", "tap 0 2;wait 4.5;show;tap TowerRanged1;wait 14;show"));
+            string[] shows = Shows(Level("fall_1.1", "tap 0 2;wait 4.5;show"));
             Assert.Contains("character Mordecai(Clone): health 120, state HeroStateIdle, at (0.0, 0.0, 2.0)", shows[0]);
-            Assert.Contains("character TowerRanged1: health 0, state TowerStateBuilding", shows[1]);
         }
 
         [Fact]
         public void SpecialsUnlockAtLevelsThreeAndFiveAndFire()
         {
-            string output = Run("fall_1.1", Idkfa + "key Space;key Space;key Space;key Space;key Space;key Space;wait 2;show;click Special2;"
+            string output = Level("fall_1.1", Idkfa + "key Space;key Space;key Space;key Space;key Space;key Space;wait 2;show;click Special2;"
                 + "key Space;key Space;key Space;key Space;wait 2;show;wait 19;click Special1;wait 0.5");
             Assert.Contains("sprite SpecialHud1/Icon: hud_mordecai_special_01", Shows(output)[0]);
             Assert.Contains("cannot click Special2: Special2 is disabled", output);
@@ -77,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroReturnsToBaseAndSwaps()
         {
-            string[] shows = Shows(Run("fall_1.1", "tap 0 0;wait 3;click Return;wait 4;show;click Swap;show"));
+            string[] shows = Shows(Level("fall_1.1", "tap 0 0;wait 3;click Return;wait 4;show;click Swap;show"));
             Assert.Contains("character Mordecai(Clone): health 120, state HeroStateIdle, at (-12.0, 0.0, 0.0)", shows[0]);
             Assert.Contains("character Rigby(Clone)", shows[1]);
             Assert.DoesNotContain("Mordecai", shows[1]);
@@ -86,16 +70,17 @@ namespace Game.Tests
         [Fact]
         public void ADestroyedTowerIsRebuiltAndADamagedOneRepaired()
         {
-            string[] shows = Shows(Run("fall_1.2", "tap TowerRanged1;wait 16;click TowerRanged1_button;wait 1;show;wait 10;show;click TowerRanged3_button;show"));
+            string[] shows = Shows(Level("fall_1.2", "tap TowerRanged1;wait 16;click TowerRanged1_button;wait 1;show;wait 10;show;click TowerRanged3_button;show"));
             Assert.Contains("character TowerRanged(Clone): health 80, state TowerStateActivate, at (5.0, 0.0, 5.0)", shows[0]);
             Assert.DoesNotContain("character TowerRanged3: health 80,", shows[1]);
             Assert.Contains("character TowerRanged3: health 80,", shows[2]);
         }
 
         [Fact]
-        public void GoalsAdvanceAndTheWallFalls()
+        public void TheHeroAttacksATappedTowerGoalsAdvanceAndTheWallFalls()
         {
-            string output = Run("fall_1.1", "tap TowerRanged1;wait 14;show;tap TowerRanged2;wait 15;show");
+            string output = Level("fall_1.1", "tap TowerRanged1;wait 14;show;tap TowerRanged2;wait 15;show");
+            Assert.Contains("character TowerRanged1: health 0, state TowerStateBuilding", Shows(output)[0]);
             Assert.Contains("label texts/mission_steps: 1/2", Shows(output)[0]);
             Assert.Contains("Activating Secondary Group List!", output);
             Assert.Contains("WallBlock", Shows(output)[0]);
@@ -124,19 +109,22 @@ namespace Game.Tests
         [Fact]
         public void TheLevelIsWonWhenTheBaseOrTheBossFallsAndByTheCheat()
         {
-            Assert.Contains("Victory!", Run("fall_1.1", Idkfa + "key U;tap EnemyBase;wait 12"));
+            Assert.Contains("Victory!", Level("fall_1.1", Idkfa + "key U;tap EnemyBase;wait 12"));
             Assert.Equal(1, GameController.Instance.EventTracker.BasesDestroyed);
-            Assert.Contains("Victory!", Run("fall_1.4", Idkfa + "key U;tap BossFall;wait 12"));
+            string boss = Level("fall_1.4", Idkfa + "key U;tap BossFall;wait 12;show");
+            Assert.Contains("Victory!", boss);
             Assert.Equal(1, GameController.Instance.EventTracker.BossesKilled);
-            Assert.Contains("Victory!", Play.After(Run("fall_1.1", Idkfa + "key V"), "key V"));
+            Assert.Contains("[page] AchievementUnityComm.doSendStat(202,1)", boss);
+            Assert.Contains("label AchievementPopup(Clone)/BadgeName: The Bigger They Are", Shows(boss)[0]);
+            Assert.Contains("Victory!", Play.After(Level("fall_1.1", Idkfa + "key V"), "key V"));
         }
 
         [Fact]
         public void TheLevelIsLostWhenTheHeroBaseFallsAndByTheCheat()
         {
-            Assert.Contains("Defeat!", Run("winter_2.1", "tap -12 -12;wait 80"));
+            Assert.Contains("Defeat!", Level("winter_2.1", "tap -12 -12;wait 80"));
             Assert.True(GameController.Instance.HeroBase.IsDead());
-            Assert.Contains("Defeat!", Play.After(Run("fall_1.1", Idkfa + "key D"), "key D"));
+            Assert.Contains("Defeat!", Play.After(Level("fall_1.1", Idkfa + "key D"), "key D"));
         }
 
         [Fact]

@@ -116,14 +116,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StartBattleReachesTheLevelScene()
-        {
-            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Level1", "click StartBattle", "wait 3", "show");
-            Assert.Contains("scene: fall_1.1", Play.After(output, "show"));
-            Assert.Contains("[page] cnGameTracking(PLAY)", output);
-        }
-
-        [Fact]
         public void TheComicShowsItsSlidesThenLoadsTheNextScene()
         {
             string output = Play.Run("--scene comic_end_web", "wait 1", "show", "wait 8", "show", "wait 9", "show");

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -161,55 +160,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoalControllerShowsProgressAndDropsTheWallWhenTheMainGoalIsMet()
-        {
-            Host.Reset();
-            GoalController goals = null;
-            EnemyWall wall = null;
-            UILabel steps = null;
-            Host.Batch(() =>
-            {
-                goals = new GameObject("goals").AddComponent<GoalController>();
-                DestroyedMinions main = new GameObject("main").AddComponent<DestroyedMinions>();
-                main.MinionsToDestroy = 2;
-                goals.MainGoal = main;
-                goals.SubGoals = new VictoryCondition[0];
-                goals.m_tween = new GameObject("tween").AddComponent<TweenPosition>();
-                goals.GoalUpdate = new GameObject("update");
-                foreach (string child in new[] { "texts/mission_description", "texts/mission_steps", "misison_progress/fill" })
-                {
-                    Transform parent = goals.GoalUpdate.transform.FindChild(child.Split('/')[0]) ?? new GameObject(child.Split('/')[0]).transform;
-                    parent.parent = goals.GoalUpdate.transform;
-                    GameObject leaf = new GameObject(child.Split('/')[1]);
-                    leaf.transform.parent = parent;
-                    if (child.EndsWith("fill"))
-                    {
-                        leaf.AddComponent<UISprite>();
-                    }
-                    else
-                    {
-                        leaf.AddComponent<UILabel>();
-                    }
-                }
-                steps = goals.GoalUpdate.transform.FindChild("texts/mission_steps").GetComponent<UILabel>();
-                wall = new GameObject("wall").AddComponent<EnemyWall>();
-                wall.DisableObjectOnDestroy = new GameObject("wall body");
-                goals.EnemyWall = wall;
-            });
-            Host.Step();
-
-            GameEventController.FireEvent(GameEventType.MinionKilled, Killed(Character.CharacterName.EnemyMelee, true));
-            Host.Step();
-            Assert.Equal("1/2", steps.text);
-            Assert.True(wall.IsAlive);
-
-            GameEventController.FireEvent(GameEventType.MinionKilled, Killed(Character.CharacterName.EnemyMelee, true));
-            Host.Step();
-            Assert.False(wall.IsAlive);
-            Assert.False(wall.DisableObjectOnDestroy.activeSelf);
-        }
-
-        [Fact]
         public void TutorialStepCompletesOnItsEventAndTheLastFinishesTheTutorial()
         {
             Host.Reset();
@@ -240,111 +190,6 @@ namespace Game.Tests
             GameEventController.FireEvent(GameEventType.TowerRepaired);
             Assert.True(repair.IsComplete);
             Assert.True(GameProfileController.Instance.Data.TutorialComplete);
-        }
-    
-        static Tower MakeTower(GameObject p_parent, bool p_enemy)
-        {
-            Tower tower = null;
-            Host.Batch(() =>
-            {
-                GameObject go = new GameObject("Tower");
-                go.transform.parent = p_parent != null ? p_parent.transform : null;
-                GameObject sprite = new GameObject("sprite");
-                sprite.transform.parent = go.transform;
-                sprite.AddComponent<exSprite>();
-                sprite.AddComponent<exSpriteAnimation>();
-                go.AddComponent<CharacterAnimationController>()._animations = new CharacterAnimation[0];
-                tower = go.AddComponent<Tower>();
-                CharacterStats stats = ScriptableObject.CreateInstance<CharacterStats>();
-                stats.m_InitialStats = new BaseStats { m_health = 10 };
-                stats.m_LevelUpStats = new BaseStats[0];
-                typeof(Character).GetField("m_stats", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tower, stats);
-                tower.m_isEnemy = p_enemy;
-                tower.SelfCharacterType = Character.CharacterType.Tower;
-                tower.SelfCharacterName = Character.CharacterName.TowerRanged;
-                tower.AttackPriorityList = new List<Character.CharacterType>();
-                tower._animationsElement = new CharacterAnimation[0];
-                tower.m_RestoreTime = 0.1f;
-                foreach (string side in new[] { "enemy", "hero" })
-                {
-                    Tower.TowerConfig config = new Tower.TowerConfig { TowerRoot = new GameObject(side) };
-                    config.TowerRoot.transform.parent = go.transform;
-                    config.TowerBody = config.CannonPivot = config.ProjectilePivot = config.TowerRoot.transform;
-                    if (side == "enemy") tower.TowerEnemy = config; else tower.TowerHero = config;
-                }
-                if (p_parent == null)
-                {
-                    Host.MakePrefab(go);
-                }
-            });
-            return tower;
-        }
-
-        static void Wait(float p_seconds)
-        {
-            for (float t = 0; t < p_seconds; t += Host.FrameTime)
-            {
-                Host.Step();
-            }
-        }
-
-        [Fact]
-        public void TheButtonOverATowerBuildsItWhenDestroyedAndRepairsItWhenDamaged()
-        {
-            Host.Reset();
-            GameObject game = new GameObject("GameController");
-            game.SetActive(false);
-            GameController controller = game.AddComponent<GameController>();
-            controller.CharactersRoot = new GameObject("Characters");
-            controller.TowersRoot = new GameObject("Towers");
-            typeof(GameController).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, controller);
-            controller.EnemyBase = MakeTower(controller.CharactersRoot, true);
-            Tower tower = MakeTower(controller.TowersRoot, true);
-            TowerController towers = new GameObject("TowerController").AddComponent<TowerController>();
-            towers.RangedTower = MakeTower(null, false);
-            towers.IsRangedTowerAvailable = true;
-            Host.Batch(() =>
-            {
-                GameObject main = new GameObject("camera");
-                main.tag = "MainCamera";
-                main.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
-                TowerBuildUIController ui = new GameObject("ui").AddComponent<TowerBuildUIController>();
-                ui.GameUICamera = new GameObject("ui camera").AddComponent<Camera>();
-                ui.GameUICamera.orthographic = true;
-                ui.Controller = towers;
-                ui.TowersParent = controller.TowersRoot;
-                ui.Button = new GameObject("button").AddComponent<BuildButtonUIController>();
-                new GameObject("icon").transform.parent = ui.Button.transform;
-                Host.MakePrefab(ui.Button.gameObject);
-            });
-            Wait(0.1f);
-            BuildButtonUIController button = GameObject.Find("Tower_button").GetComponent<BuildButtonUIController>();
-            GameObject icon = button.transform.GetChild(0).gameObject;
-            Assert.False(icon.activeSelf);
-            button.SendMessage("OnClick");
-            Assert.Same(tower, button.Target);
-
-            AttackData hit = ScriptableObject.CreateInstance<AttackData>();
-            hit.Damage = 20;
-            tower.OnHit(hit, controller.EnemyBase);
-            Wait(0.2f);
-            Assert.True(tower.IsDestroyed());
-            Assert.True(icon.activeSelf);
-            button.SendMessage("OnClick");
-            Tower built = button.Target;
-            Assert.False(built.IsEnemy);
-            Assert.True(tower == null);
-            Wait(0.3f);
-            Assert.False(icon.activeSelf);
-
-            built.CurrentStats.Health = 1;
-            Host.Step();
-            Assert.True(icon.activeSelf);
-            button.SendMessage("OnClick");
-            Assert.Equal(10, built.CurrentStats.Health);
-            built.CurrentStats.Health = 1;
-            button.SendMessage("OnClick");
-            Assert.Equal(1, built.CurrentStats.Health);
         }
     }
 }

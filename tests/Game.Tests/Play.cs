@@ -7,6 +7,8 @@ namespace Game.Tests
     /// <summary>Runs typed commands in a new Session, as the README's run command does; gives back what it printed.</summary>
     public static class Play
     {
+        public const string Idkfa = "key I;key D;key K;key F;key A;";
+
         public static string Run(string p_args, params string[] p_commands)
         {
             StringWriter output = new StringWriter();
@@ -17,6 +19,24 @@ namespace Game.Tests
                 session.Execute(command);
             }
             return output.ToString();
+        }
+
+        /// <summary>Starts the level p_scene, closes its intel popups, waits out the countdown, then runs p_commands (separated by ';').</summary>
+        public static string Level(string p_scene, string p_commands)
+        {
+            return Run("--scene " + p_scene, (Intro(p_scene) + p_commands).Split(';'));
+        }
+
+        public static string Intro(string p_scene)
+        {
+            LevelData level = Array.Find(LevelScenes.Levels, p_level => p_level.Scene == p_scene);
+            return (level.Boss ? "wait 10.5;" : "wait 7.5;") + string.Concat(Enumerable.Repeat("click Close;", level.Intel.Length)) + "wait 4;";
+        }
+
+        /// <summary>What each show printed, in order.</summary>
+        public static string[] Shows(string p_output)
+        {
+            return p_output.Split(new[] { "> show" }, StringSplitOptions.None).Skip(1).ToArray();
         }
 
         /// <summary>What was printed after the last line starting with p_command.</summary>

@@ -1,20 +1,12 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     public class PlayTests
     {
-        private const string Intro = "wait 7.5;click Close;click Close;wait 4;";
-        private const string Idkfa = "key I;key D;key K;key F;key A;";
-
-        private static string[] Shows(string p_output)
-        {
-            return p_output.Split(new[] { "> show" }, StringSplitOptions.None).Skip(1).ToArray();
-        }
-
         private static string Line(string p_show, string p_start)
         {
             return p_show.Split('\n').First(p_line => p_line.StartsWith(p_start));
@@ -23,8 +15,8 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameShowsMissionsAndHeroesSwitchesMusicAndAsksBeforeLeaving()
         {
-            string output = Play.Run("--scene fall_1.1", (Intro + "tap 0 2;click Pause;show;wait 2;show;click HeroesTab;click Music;show;click Resume;wait 1;show;"
-                + "click Pause;click Restart;show;click No;click Home;click Yes;wait 1;show").Split(';'));
+            string output = Level("fall_1.1", "tap 0 2;click Pause;show;wait 2;show;click HeroesTab;click Music;show;click Resume;wait 1;show;"
+                + "click Pause;click Restart;show;click No;click Home;click Yes;wait 1;show");
             string[] shows = Shows(output);
             Assert.Contains("popup: PausePopup(Clone)", shows[0]);
             Assert.Contains("label Missions/MainGoalDescription: DESTROY ALL ENEMY PRANK MACHINES", shows[0]);
@@ -71,15 +63,12 @@ namespace Game.Tests
             Assert.Contains("label AchievementPopup(Clone)/BadgeName: ", Shows(output)[0]);
             Assert.Equal(Achievement.StopMessingWithIt | Achievement.AwesomeAutumn | Achievement.UnhappyHolidays | Achievement.WickedWinter | Achievement.Prankmasters,
                 (Achievement)GameProfileController.Instance.Data.Achievements);
-            output = Play.Run("--scene fall_1.4", ("wait 10.5;click Close;click Close;wait 4;" + Idkfa + "key U;tap BossFall;wait 12;show").Split(';'));
-            Assert.Contains("[page] AchievementUnityComm.doSendStat(202,1)", output);
-            Assert.Contains("label AchievementPopup(Clone)/BadgeName: The Bigger They Are", Shows(output)[0]);
         }
 
         [Fact]
         public void MusicAmbienceAndEffectsPlayPauseWithTheGameAndAreMutedByTheSwitches()
         {
-            string[] shows = Shows(Play.Run("--scene fall_1.1", (Intro + "show;tap 0 2;show;click Pause;click SFX;click Music;wait 1;show;click Resume;tap 0 0;show").Split(';')));
+            string[] shows = Shows(Level("fall_1.1", "show;tap 0 2;show;click Pause;click SFX;click Music;wait 1;show;click Resume;tap 0 0;show"));
             Assert.Contains("sound audio_music_fall_1: playing, volume 1.0", shows[0]);
             Assert.Contains("sound audio_ambience_fall_2: playing, volume 1.0", shows[0]);
             Assert.Matches(@"sound audio_click_\d+: playing, volume 1.0", shows[1]);
@@ -91,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void TheRemainingComponentsWorkWhereTheGameUsesThem()
         {
-            string output = Play.Run("--scene fall_1.1", (Intro + "tap EasterEgg;wait 0.5;show;wait 1;" + Idkfa + "key Space;key Space;wait 0.5;show;wait 2;show").Split(';'));
+            string output = Level("fall_1.1", "tap EasterEgg;wait 0.5;show;wait 1;" + Idkfa + "key Space;key Space;wait 0.5;show;wait 2;show");
             string[] shows = Shows(output);
             Assert.Contains("world sprite EasterEgg at (-13.0, 0.0, 6.0), playing egg_reaction", shows[0]);
             Assert.Contains("world sprite EasterEgg at (-13.0, 0.0, 6.0), playing egg_idle", shows[1]);

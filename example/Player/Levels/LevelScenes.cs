@@ -156,7 +156,6 @@ public static class LevelScenes
         CameraController view = Ui.Add<CameraController>("CameraController");
         view.Distance = -8f;
         view.HasBoss = p_level.Boss;
-        view.CameraPath = intro;
         view.CurrentCamera = Ui.Add<Camera>("Camera", view.transform);
         view.CurrentCamera.gameObject.tag = "MainCamera";
         view.CurrentCamera.transform.localRotation = Quaternion.Euler(50f, 0f, 0f);
@@ -242,7 +241,6 @@ public static class LevelScenes
         Ui.Label("mission_description", texts);
         Ui.Label("mission_steps", texts);
         Ui.Sprite("fill", Ui.Node("misison_progress", goals.GoalUpdate.transform).transform, "progress_fill");
-        goals.GoalLabels = new UILabel[0];
         if (p_level.Boss)
         {
             BossKill kill = Ui.Add<BossKill>("MainGoal", goals.transform);
@@ -389,31 +387,16 @@ public static class LevelScenes
     }
 
     #region Popups
-    private static PopupControl Popup(string p_name, PopupType p_type)
-    {
-        PopupControl control = Ui.Add<PopupControl>(p_name);
-        control.Type = p_type;
-        control.Tweens = new UITweener[0];
-        return control;
-    }
-
-    /// <summary>Sets the field p_field of p_target (as the scene file does).</summary>
-    private static void Set(object p_target, string p_field, object p_value)
-    {
-        p_target.GetType().GetField(p_field).SetValue(p_target, p_value);
-    }
-
     /// <summary>The intel popup: a description of each enemy, its numbers read from its prefab.</summary>
     private static GameObject Intel()
     {
         return Prefabs.Get("IntelPopup", () =>
         {
-            PopupControl control = Popup("IntelPopup", PopupType.INTEL);
+            PopupControl control = Ui.Popup("IntelPopup", PopupType.INTEL);
             PopupDescription intel = control.gameObject.AddComponent<PopupDescription>();
-            intel.Control = control;
             foreach (string field in new[] { "Title", "Description", "Damage", "Range", "AttackSpeed", "Cooldown", "CooldownHealthLabel" })
             {
-                Set(intel, field, Ui.Label(field, control.transform));
+                Ui.Set(intel, field, Ui.Label(field, control.transform));
             }
             intel.Icon = Ui.Sprite("Icon", control.transform, "");
             intel.CooldownFieldID = "Cooldown";
@@ -438,7 +421,7 @@ public static class LevelScenes
     {
         return Prefabs.Get("VictoryPopup", () =>
         {
-            PopupControl control = Popup("VictoryPopup", PopupType.VICTORY);
+            PopupControl control = Ui.Popup("VictoryPopup", PopupType.VICTORY);
             Transform root = control.transform;
             VictoryScreen screen = control.gameObject.AddComponent<VictoryScreen>();
             Ui.Feedback(control.gameObject, "missions", "durations", "score");
@@ -453,11 +436,11 @@ public static class LevelScenes
             Ui.Button("Home", root, control.gameObject, "GoHomeConfirmation");
             foreach (string goal in new[] { "MainGoal", "SubGoalA", "SubGoalB" })
             {
-                Set(screen, goal, Ui.Label(goal, root));
-                Set(screen, goal + "Progression", Ui.Label(goal + "Steps", root));
+                Ui.Set(screen, goal, Ui.Label(goal, root));
+                Ui.Set(screen, goal + "Progression", Ui.Label(goal + "Steps", root));
                 GameObject check = Ui.Sprite(goal + "Check", root, "check").gameObject;
                 check.SetActive(false);
-                Set(screen, goal + "Check", check);
+                Ui.Set(screen, goal + "Check", check);
             }
             screen.NewRecord = Ui.Label("NewRecord", root, "NEW RECORD!").gameObject;
             screen.NewRecord.SetActive(false);
@@ -472,7 +455,7 @@ public static class LevelScenes
     {
         return Prefabs.Get("DefeatPopup", () =>
         {
-            PopupControl control = Popup("DefeatPopup", PopupType.DEFEAT);
+            PopupControl control = Ui.Popup("DefeatPopup", PopupType.DEFEAT);
             control.gameObject.AddComponent<DefeatScreen>();
             Ui.Label("Title", control.transform, "DEFEAT");
             Ui.Button("Restart", control.transform, control.gameObject, "RestartLevelConfirmation");

@@ -213,7 +213,6 @@ public static class Prefabs
         body.size = new Vector3(p_size, 2f, p_size);
         actor.HitPivot = Node("hit", go.transform, 0f, 1f, 0f).transform;
         actor.ProjectilePivot = Node("muzzle", go.transform, 0f, 1.5f, 0f).transform;
-        Node("LifeBar", go.transform, 0f, 2.2f, 0f).AddComponent<LifeBar>();
         return actor;
     }
 
@@ -254,6 +253,7 @@ public static class Prefabs
         fake.Range = p_range;
         hero.FakeStats = fake;
         Node("Range", hero.transform).AddComponent<RangeController>();
+        Node("LifeBar", hero.transform, 0f, 2.2f, 0f).AddComponent<LifeBar>();
         return hero.gameObject;
     }
 
@@ -278,8 +278,7 @@ public static class Prefabs
         GameObject root = Node(p_side, p_tower.transform);
         exSpriteAnimation body = Sprite(root.transform, p_tower.GetComponentInChildren<exSpriteAnimation>().animations);
         Transform cannon = Node("cannon", body.transform, 0f, 1.5f, 0f).transform;
-        return new Tower.TowerConfig { TowerRoot = root, SpriteAnimationElement = body, SpriteElement = body.GetComponent<exSprite>(), TowerBody = body.transform,
-            TowerCannon = cannon, CannonPivot = cannon, ProjectilePivot = Node("muzzle", cannon, 0.5f, 0f, 0f).transform };
+        return new Tower.TowerConfig { TowerRoot = root, TowerBody = body.transform, CannonPivot = cannon, ProjectilePivot = Node("muzzle", cannon, 0.5f, 0f, 0f).transform };
     }
 
     private static BossPhase Phase(float p_healthPercent, params AttackData[] p_attacks)

@@ -16,9 +16,8 @@ public static class GameAssets
         new[] { "Music", "music_fall", "music_winter", "music_tutorial" },
         new[] { "Ambience", "ambience_fall", "ambience_winter", "ambience_tutorial" },
         new[] { "Effects", "self_damage", "enable_slow", "disable_slow", "disable_invincible", "summon", "spawn", "swap",
-            "camera_shake_high", "camera_shake_medium", "camera_shake_low", "target_default", "target_selection",
-            "tower_selected", "base_selected", "teleport_end", "level_up", "click", "projector_slide_change", "projector_end",
-            "missions", "durations", "score" },
+            "target_default", "target_selection", "tower_selected", "base_selected", "teleport_end", "level_up", "click",
+            "projector_slide_change", "projector_end", "missions", "durations", "score" },
         new[] { "UI", "login", "play_as_guest" }
     };
 
@@ -91,17 +90,9 @@ public static class GameAssets
         return Host.MakePrefab(controller.gameObject);
     }
 
-    private static PopupControl Popup(string p_name, PopupType p_type)
-    {
-        PopupControl control = Ui.Add<PopupControl>(p_name);
-        control.Type = p_type;
-        control.Tweens = new UITweener[0];
-        return control;
-    }
-
     private static GameObject Confirmation()
     {
-        PopupControl control = Popup("ConfirmationPopup", PopupType.CONFIRMATION);
+        PopupControl control = Ui.Popup("ConfirmationPopup", PopupType.CONFIRMATION);
         control.TitleLabel = Ui.Label("Title", control.transform);
         control.MessageLabel = Ui.Label("Message", control.transform);
         control.Button1 = Ui.Button("Yes", control.transform, null, null);
@@ -111,24 +102,29 @@ public static class GameAssets
 
     private static GameObject Settings()
     {
-        PopupControl control = Popup("SettingsPopup", PopupType.SETTINGS);
+        PopupControl control = Ui.Popup("SettingsPopup", PopupType.SETTINGS);
         Transform root = control.transform;
         control.Button1 = Ui.Button("SettingsClose", root, null, null);
         PopupSettings settings = control.gameObject.AddComponent<PopupSettings>();
-        settings.SFXButton = Ui.Sprite(Ui.Button("SFX", root, control.gameObject, "OnPressSFX"), "switch_btn_on");
-        settings.SFXAnimation = settings.SFXButton.gameObject.AddComponent<TweenPosition>();
-        settings.SFXState = Ui.Label("SFXState", root, "settings_on", true);
-        settings.MusicButton = Ui.Sprite(Ui.Button("Music", root, control.gameObject, "OnPressMusic"), "switch_btn_on");
-        settings.MusicAnimation = settings.MusicButton.gameObject.AddComponent<TweenPosition>();
-        settings.MusicState = Ui.Label("MusicState", root, "settings_on", true);
+        settings.SFXButton = Switch(root, "SFX", "OnPressSFX", out settings.SFXAnimation, out settings.SFXState);
+        settings.MusicButton = Switch(root, "Music", "OnPressMusic", out settings.MusicAnimation, out settings.MusicState);
         Ui.Button("Credits", root, control.gameObject, "OpenCredits");
         return Host.MakePrefab(control.gameObject);
+    }
+
+    /// <summary>An on/off switch of the popup p_parent: its button sprite calling p_function, its slide and its state label NAMEState.</summary>
+    private static UISprite Switch(Transform p_parent, string p_name, string p_function, out TweenPosition p_slide, out UILabel p_state)
+    {
+        UISprite sprite = Ui.Sprite(Ui.Button(p_name, p_parent, p_parent.gameObject, p_function), "switch_btn_on");
+        p_slide = sprite.gameObject.AddComponent<TweenPosition>();
+        p_state = Ui.Label(p_name + "State", p_parent, "settings_on", true);
+        return sprite;
     }
 
     /// <summary>The pause popup: resume, home, restart, the missions and heroes tabs, the music and effects switches.</summary>
     private static GameObject Pause()
     {
-        PopupControl control = Popup("PausePopup", PopupType.PAUSE);
+        PopupControl control = Ui.Popup("PausePopup", PopupType.PAUSE);
         Transform root = control.transform;
         PauseScreen pause = control.gameObject.AddComponent<PauseScreen>();
         control.CloseButton = Ui.Button("Resume", root, null, null);
@@ -136,12 +132,8 @@ public static class GameAssets
         control.Button2 = Ui.Button("Restart", root, null, null);
         Ui.Button("MissionsTab", root, control.gameObject, "SwitchToMissionTab");
         Ui.Button("HeroesTab", root, control.gameObject, "SwitchToHeroesTab");
-        pause.MusicButtonSprite = Ui.Sprite(Ui.Button("Music", root, control.gameObject, "OnPressMusic"), "switch_btn_on");
-        pause.MusicButton = pause.MusicButtonSprite.gameObject.AddComponent<TweenPosition>();
-        pause.MusicStatusLabel = Ui.Label("MusicState", root, "settings_on", true);
-        pause.SfxButtonSprite = Ui.Sprite(Ui.Button("SFX", root, control.gameObject, "OnPressSfx"), "switch_btn_on");
-        pause.SfxButton = pause.SfxButtonSprite.gameObject.AddComponent<TweenPosition>();
-        pause.SfxStatusLabel = Ui.Label("SFXState", root, "settings_on", true);
+        pause.MusicButtonSprite = Switch(root, "Music", "OnPressMusic", out pause.MusicButton, out pause.MusicStatusLabel);
+        pause.SfxButtonSprite = Switch(root, "SFX", "OnPressSfx", out pause.SfxButton, out pause.SfxStatusLabel);
         pause.ChangePortraitAnimation = LevelSelectionScene.Folder("Folders", root, "change_folder_pause").GetComponent<Animation>();
         Transform missions = Ui.Node("Missions", root).transform, heroes = Ui.Node("Heroes", root).transform;
         foreach (FieldInfo field in typeof(PauseScreen).GetFields().Where(p_field => p_field.GetValue(pause) == null))

@@ -97,15 +97,10 @@ public static class LevelSelectionScene
             animation.gameObject.AddComponent<exSprite>();
             foreach (string clip in new[] { "_idle", "_special_01", "_special_02" })
             {
-                exSpriteAnimClip exClip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-                exClip.name = hero + clip;
-                exClip.length = 1.5f;
-                animation.animations.Add(exClip);
+                animation.animations.Add(Prefabs.Clip(hero + clip, null, 1.5f));
             }
             log.HeroAnimationObjects[i] = animation.gameObject;
         }
-        log.StartingHeroSprite1 = Ui.Sprite("StartingHero1", heroes, "");
-        log.StartingHeroSprite2 = Ui.Sprite("StartingHero2", heroes, "");
         log.HeroBox = Ui.Node("HeroBox", heroes);
         log.HeroBox.AddComponent<TweenScale>();
         Transform box = log.HeroBox.transform;

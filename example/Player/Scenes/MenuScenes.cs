@@ -25,7 +25,6 @@ public static class MenuScenes
         CNLoadingController loading = loader.AddComponent<CNLoadingController>();
         loading.LoginScene = "login";
         loading.TitleScene = "title_screen";
-        loading.TutorialScene = "tutorial";
         loading.SkipLoginScene = false;
     }
 
@@ -42,14 +41,13 @@ public static class MenuScenes
     private static void BuildTitle()
     {
         Transform root = Ui.Root();
-        Ui.Popups(root, PopupType.CONFIRMATION, PopupType.SETTINGS, PopupType.CUSTOM);
+        Ui.Popups(root, PopupType.SETTINGS, PopupType.CUSTOM);
         TitleScreen title = Ui.Add<TitleScreen>("TitleScreen", root);
         title.FullScreenIcon = Ui.Sprite(Ui.Button("FullScreen", root, title.gameObject, "SetFullScreen"), "fullscreen_icon");
         Ui.Button("Settings", root, title.gameObject, "ShowSettings");
         LoadLevel load = Ui.Add<LoadLevel>("Loader", root);
         load.PrimaryLevelToLoad = "level_selection";
         load.SecondaryLevelToLoad = "tutorial";
-        load.fullscreenIcon = title.FullScreenIcon;
         Ui.Button("NewGame", root, load.gameObject, "NewGame");
         Ui.Button("Continue", root, load.gameObject, "ContinueGame");
         Ui.Add<TimeComponent>("InternetTime");
@@ -87,7 +85,6 @@ public static class MenuScenes
         for (int i = 0; i < comic.Slides.Length; i++)
         {
             string name = "comic_end_0" + (i + 1);
-            atlas.spriteList.Add(name);
             comic.Slides[i] = new ComicController.ComicSlide { ComicAtlas = atlas, ComicSprite = name, Subtitle = name, Duration = 4f };
         }
     }

@@ -64,7 +64,6 @@ public static class Ui
         root.layer = UILayer;
         Camera camera = root.AddComponent<Camera>();
         camera.orthographic = true;
-        camera.cullingMask = 1 << UILayer;
         root.AddComponent<UICamera>();
         return root.transform;
     }
@@ -75,9 +74,7 @@ public static class Ui
         GameObject go = Node("Popups", p_root);
         WindowsManager windows = go.AddComponent<WindowsManager>();
         windows.UIRootPanel = p_root;
-        GameObject background = Node("PopupBackground");
-        background.AddComponent<BoxCollider>();
-        windows.Background = Host.MakePrefab(background);
+        windows.Background = Host.MakePrefab(Node("PopupBackground"));
         PopupManager popups = go.AddComponent<PopupManager>();
         popups.PopupConfigs = new PopupManager.PopupConfig[p_types.Length];
         for (int i = 0; i < p_types.Length; i++)
@@ -87,10 +84,19 @@ public static class Ui
         return popups;
     }
 
-    /// <summary>Sets a private serialized field, as the scene file does.</summary>
+    /// <summary>A popup of p_type with no tweens.</summary>
+    public static PopupControl Popup(string p_name, PopupManager.PopupType p_type)
+    {
+        PopupControl control = Add<PopupControl>(p_name);
+        control.Type = p_type;
+        control.Tweens = new UITweener[0];
+        return control;
+    }
+
+    /// <summary>Sets a serialized field by name, as the scene file does.</summary>
     public static void Set(object p_target, string p_field, object p_value)
     {
-        p_target.GetType().GetField(p_field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p_target, p_value);
+        p_target.GetType().GetField(p_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(p_target, p_value);
     }
 
     /// <summary>A FeedbackDispatcher playing the sound key of each feedback name (the table uses the names as keys).</summary>
