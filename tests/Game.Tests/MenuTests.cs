@@ -140,17 +140,18 @@ namespace Game.Tests
         public void InternetTimeComesFromTheTimePage()
         {
             StringWriter output = new StringWriter();
-            Session session = new Session(output);
+            TextWriter synced = TextWriter.Synchronized(output);
+            Session session = new Session(synced);
             foreach (string command in new[] { "wait 2", "click PlayAsGuest", "wait 3" })
             {
                 session.Execute(command);
             }
-            for (Stopwatch watch = Stopwatch.StartNew(); !output.ToString().Contains("(internet time)") && watch.ElapsedMilliseconds < 10000; Thread.Sleep(50))
+            for (Stopwatch watch = Stopwatch.StartNew(); !Play.Text(synced, output).Contains("(internet time)") && watch.ElapsedMilliseconds < 10000; Thread.Sleep(50))
             {
                 session.Execute("show");
             }
-            Assert.Contains("InternetTime> Sync Request ...", output.ToString());
-            Assert.Matches("clock InternetTime: Time: " + System.DateTime.UtcNow.ToString("dd/MM/yyyy") + " - .* \\(internet time\\)", output.ToString());
+            Assert.Contains("InternetTime> Sync Request ...", Play.Text(synced, output));
+            Assert.Matches("clock InternetTime: Time: " + System.DateTime.UtcNow.ToString("dd/MM/yyyy") + " - .* \\(internet time\\)", Play.Text(synced, output));
         }
     }
 }

@@ -12,13 +12,23 @@ namespace Game.Tests
         public static string Run(string p_args, params string[] p_commands)
         {
             StringWriter output = new StringWriter();
-            Session session = new Session(output, p_args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            TextWriter synced = TextWriter.Synchronized(output);
+            Session session = new Session(synced, p_args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             foreach (string command in p_commands)
             {
-                output.WriteLine("> " + command);
+                synced.WriteLine("> " + command);
                 session.Execute(command);
             }
-            return output.ToString();
+            return Text(synced, output);
+        }
+
+        /// <summary>What was printed so far: the game's threads print too, so the text is read under the writer's lock.</summary>
+        public static string Text(TextWriter p_synced, StringWriter p_output)
+        {
+            lock (p_synced)
+            {
+                return p_output.ToString();
+            }
         }
 
         /// <summary>Starts the level p_scene, closes its intel popups, waits out the countdown, then runs p_commands (separated by ';').</summary>
