@@ -121,7 +121,7 @@ public class Session
     {
         m_output.WriteLine("scene: " + Application.loadedLevelName);
         GameObject[] live = Host.SceneObjects.Where(p_go => p_go.activeInHierarchy).ToArray();
-        m_output.WriteLine("buttons: " + string.Join(", ", live.Where(p_go => p_go.GetComponent<UIButtonMessage>() != null && (p_go.collider == null || p_go.collider.enabled)).Select(p_go => p_go.name)));
+        m_output.WriteLine("buttons: " + string.Join(", ", live.Where(p_go => (p_go.GetComponent<UIButtonMessage>() != null || p_go.GetComponent<UICheckbox>() != null) && (p_go.collider == null || p_go.collider.enabled)).Select(p_go => p_go.name)));
         foreach (GameObject go in live)
         {
             string name = (go.transform.parent != null ? go.transform.parent.name + "/" : "") + go.name;
@@ -148,11 +148,12 @@ public class Session
                 m_output.WriteLine("mesh " + name + ": " + mesh.sharedMesh.vertices.Length + " vertices, uv offset " + go.renderer.material.GetTextureOffset("_MainTex"));
             }
             AudioSource sound = go.GetComponent<AudioSource>();
-            if (sound != null && sound.clip != null && go.name.StartsWith("audio_"))
+            if (sound != null && sound.clip != null && go.name != "available_audio")
             {
                 m_output.WriteLine("sound " + go.name + ": " + (sound.isPlaying ? "playing" : sound.time > 0f ? "paused" : "stopped") + ", volume " + sound.volume.ToString("0.0", CultureInfo.InvariantCulture));
             }
         }
+        m_output.WriteLine("click sounds: volume " + NGUITools.soundVolume.ToString("0.0", CultureInfo.InvariantCulture));
         WindowsManager windows = (WindowsManager)UnityEngine.Object.FindObjectOfType(typeof(WindowsManager));
         if (windows != null && windows.CurrentWindow != null)
         {

@@ -25,6 +25,9 @@ namespace UnityEngine
         bool m_playing, m_paused;
         float m_time;
         double m_start = -1, m_end = -1;
+        // Play On Awake (on by default): a source of a scene being built plays its clip at its first frame, once the
+        // scene's Awake calls have set it; one that a script adds later starts silent.
+        bool m_playOnAwake = Host.s_batch > 0;
 
         public bool isPlaying { get { return m_playing; } }
         public float time { get { return m_time; } set { m_time = value; } }
@@ -65,6 +68,14 @@ namespace UnityEngine
 
         void ITicking.Tick()
         {
+            if (m_playOnAwake)
+            {
+                m_playOnAwake = false;
+                if ((object)clip != null)
+                {
+                    Play();
+                }
+            }
             if (m_start >= 0 && AudioSettings.dspTime >= m_start)
             {
                 m_start = -1;

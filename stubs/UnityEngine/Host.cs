@@ -40,7 +40,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
         static readonly Dictionary<Type, Dictionary<string, List<MethodInfo>>> s_methods = new Dictionary<Type, Dictionary<string, List<MethodInfo>>>();
         static readonly object s_logLock = new object();
-        static int s_batch;
+        internal static int s_batch;
         static double s_time, s_realtime;
 
         #region Host API

@@ -49,11 +49,18 @@ namespace Game.Tests
         [Fact]
         public void TitleSettingsSwitchMusicAndEffectsAndFullScreen()
         {
-            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Settings", "click Music", "click SFX", "click SFX", "show", "click SettingsClose", "click FullScreen", "show");
+            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "show", "click Settings", "click Music", "click SFX", "click SFX", "click UISounds", "wait 1", "show",
+                "click Music", "click UISounds", "wait 1", "show", "click Music", "click SettingsClose", "click FullScreen", "show");
+            string[] shows = Play.Shows(output);
             string settings = Play.After(output, "show");
-            Assert.Contains("label SettingsPopup(Clone)/MusicState: OFF", output);
-            Assert.Contains("sprite SettingsPopup(Clone)/Music: switch_btn_off", output);
-            Assert.Contains("label SettingsPopup(Clone)/SFXState: ON", output);
+            Assert.Contains("sound TitleMusic: playing, volume 1.0", shows[0]);
+            Assert.Contains("label SettingsPopup(Clone)/MusicState: OFF", shows[1]);
+            Assert.Contains("sprite SettingsPopup(Clone)/Music: switch_btn_off", shows[1]);
+            Assert.Contains("label SettingsPopup(Clone)/SFXState: ON", shows[1]);
+            Assert.Contains("sound TitleMusic: playing, volume 0.0", shows[1]);
+            Assert.Contains("click sounds: volume 0.0", shows[1]);
+            Assert.Contains("sound TitleMusic: playing, volume 1.0", shows[2]);
+            Assert.Contains("click sounds: volume 1.0", shows[2]);
             Assert.DoesNotContain("popup:", settings);
             Assert.Contains("sprite UIRoot/FullScreen: fullscreen_off_icon", settings);
             Assert.False(GameProfileController.Instance.Data.Music);
@@ -93,24 +100,32 @@ namespace Game.Tests
         public void LevelSelectionShowsStarsFromTheProfileAndTheBattleLog()
         {
             string output = Play.Run("--logged-in --profiles " + Play.Profiles(true, 2600, 1600), "wait 3", "click Continue", "wait 3", "show", "click Level2", "show",
-                "click HeroesTab", "click HeroRight", "click Special2", "show");
+                "click HeroesTab", "click HeroRight", "click Special2", "show", "click CloseSpecialInfo", "show");
             string map = Play.After(output, "wait 3");
             Assert.Contains("sprite Stars1/star_03: star_on", map);
             Assert.Contains("sprite Stars2/star_02: star_on", map);
             Assert.DoesNotContain("Stars2/star_03", map);
-            Assert.Contains("buttons: FullScreen, Home, Tutorial, Level1, Level2, Level3\n", map.Replace("\r", ""));
+            Assert.Contains("buttons: FullScreen, Settings, Home, Tutorial, Level1, Level2, Level3\n", map.Replace("\r", ""));
             string log = Play.After(output, "click Level2");
             Assert.Contains("label Briefing/HighScore: 1600", log);
             Assert.Contains("label Briefing/MissionTitle: Fall 1.2", log);
             Assert.Contains("sprite Briefing/Star3: star_off", log);
             Assert.Contains("label HeroBox/HeroName: MORDECAI", log);
             Assert.Contains("sprite SpecialInfo/SpecialIcon: rigby_special_02", Play.After(output, "click Special2"));
+            string closed = Play.After(output, "click CloseSpecialInfo");
+            Assert.Contains("label HeroBox/HeroName: RIGBY", closed);
+            Assert.DoesNotContain("SpecialInfo/", closed);
         }
 
         [Fact]
-        public void LevelSelectionHomeAsksThenGoesBackToTheTitle()
+        public void LevelSelectionSettingsCreditsAndHomeAsksThenGoesBackToTheTitle()
         {
-            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Home", "show", "click Yes", "show");
+            string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Settings", "click Music", "show", "click SettingsClose", "show",
+                "click Settings", "click Credits", "show", "click Skip", "click Home", "show", "click Yes", "show");
+            string[] shows = Play.Shows(output);
+            Assert.Contains("label SettingsPopup(Clone)/MusicState: OFF", shows[0]);
+            Assert.DoesNotContain("popup:", shows[1]);
+            Assert.Contains("popup: CreditsPopup(Clone)", shows[2]);
             Assert.Contains("label ConfirmationPopup(Clone)/Message: Back to Title Screen?", Play.After(output, "click Home"));
             Assert.Contains("scene: title_screen", Play.After(output, "click Yes"));
         }

@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -15,10 +19,11 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameShowsMissionsAndHeroesSwitchesMusicAndAsksBeforeLeaving()
         {
-            string output = Level("fall_1.1", "tap 0 2;click Pause;show;wait 2;show;click HeroesTab;click Music;show;click Resume;wait 1;show;"
+            string output = Level("fall_1.1", "click FullScreen;tap 0 2;click Pause;show;wait 2;show;click HeroesTab;click Music;show;click Resume;wait 1;show;"
                 + "click Pause;click Restart;show;click No;click Home;click Yes;wait 1;show");
             string[] shows = Shows(output);
             Assert.Contains("popup: PausePopup(Clone)", shows[0]);
+            Assert.Contains("sprite Menu/FullScreen: icon_fullscreen_off", shows[0]);
             Assert.Contains("label Missions/MainGoalDescription: DESTROY ALL ENEMY PRANK MACHINES", shows[0]);
             Assert.Contains("label Missions/SubgoalProgressA: 0/6", shows[0]);
             Assert.Contains("label Heroes/PrimaryHeroName: MORDECAI", shows[0]);
@@ -45,7 +50,7 @@ namespace Game.Tests
             Assert.Contains("character TowerRanged2: health 8,", shows[2]);
             Assert.Contains("character TowerRanged2: health 80,", shows[3]);
             Assert.DoesNotContain("TutorialGoal", shows[3]);
-            Assert.Contains("buttons: Return, Swap, Pause, ToMap", shows[3]);
+            Assert.Contains("buttons: Return, Swap, Pause, FullScreen, ToMap", shows[3]);
             Assert.True(GameProfileController.Instance.Data.TutorialComplete);
         }
 
@@ -89,11 +94,15 @@ namespace Game.Tests
             Assert.Contains("Gate: EnemyMelee(Clone) entered the lane", output);
             Assert.Matches(@"mesh Path/North: \d{2,} vertices", shows[0]);
             shows = Shows(Play.Run("--logged-in --profiles " + Play.Profiles(true, 2600, 2600, 2600, 2600), ("wait 3;set Language CurrentLanguage Spanish;click Settings;show;"
-                + "click SettingsClose;click Continue;wait 0.5;show;wait 5;show").Split(';')));
+                + "click SettingsClose;click Continue;wait 0.5;show;wait 5;show;click Level1;click Special1;show").Split(';')));
             Assert.Contains("label SettingsPopup(Clone)/MusicState: SÍ", shows[0]);
             Assert.Matches(@"sprite UIRoot/Spinner: loading_icon, turned \(0\.0, 0\.0, \d+", shows[1]);
             Assert.Matches(@"world sprite MapPath/Car at \(.*\), flipped, playing car_mordecai", shows[2]);
             Assert.Matches(@"mesh Clouds: 4 vertices, uv offset \(0\.[1-9]", shows[2]);
+            Assert.Contains("label Briefing/MissionTitle: Otoño 1.1", shows[3]);
+            Assert.Contains("label SpecialInfo/SpecialName: Golpazo", shows[3]);
+            Func<string, IEnumerable<string>> keys = p_language => File.ReadLines(Host.DataPath + "/Resources/" + p_language + ".txt").Where(p_line => p_line.Contains("=")).Select(p_line => p_line.Split('=')[0]);
+            Assert.Empty(keys("English").Except(keys("Spanish")));
         }
     }
 }

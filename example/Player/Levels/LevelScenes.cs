@@ -186,6 +186,7 @@ public static class LevelScenes
         game.HudController.Portraits = new[] { Ui.Button("Swap", game.HudController.transform, game.gameObject, "SwitchHero").collider };
         MenuController menu = Ui.Add<MenuController>("Menu", hud);
         Ui.Button("Pause", menu.transform, menu.gameObject, "PauseGame");
+        menu.fullscreenIcon = Ui.Sprite(Ui.Button("FullScreen", menu.transform, menu.gameObject, "ToggleFullscreen"), "icon_fullscreen_on");
         GameObject minimap = Ui.Add<MinimapController>("Minimap", hud).gameObject;
         TowerController builder = Ui.Add<TowerController>("TowerController");
         builder.RangedTower = Prefabs.Tower('R').GetComponent<Tower>();

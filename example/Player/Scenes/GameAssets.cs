@@ -13,7 +13,7 @@ public static class GameAssets
     /// <summary>The sound table: categories of keys; music and ambience loop.</summary>
     public static readonly string[][] Sounds =
     {
-        new[] { "Music", "music_fall", "music_winter", "music_tutorial" },
+        new[] { "Music", "music_fall", "music_winter", "music_tutorial", "music_title" },
         new[] { "Ambience", "ambience_fall", "ambience_winter", "ambience_tutorial" },
         new[] { "Effects", "self_damage", "enable_slow", "disable_slow", "disable_invincible", "summon", "spawn", "swap",
             "target_default", "target_selection", "tower_selected", "base_selected", "teleport_end", "level_up", "click",
@@ -40,6 +40,7 @@ public static class GameAssets
     {
         SoundManager manager = Ui.Add<SoundManager>("SoundManager");
         manager.DynamicPool = true;
+        Ui.Set(manager, "_uiSoundsEnabled", true);
         manager.SoundTable = new SoundTableCategory[Sounds.Length];
         for (int i = 0; i < Sounds.Length; i++)
         {
@@ -109,6 +110,10 @@ public static class GameAssets
         settings.SFXButton = Switch(root, "SFX", "OnPressSFX", out settings.SFXAnimation, out settings.SFXState);
         settings.MusicButton = Switch(root, "Music", "OnPressMusic", out settings.MusicAnimation, out settings.MusicState);
         Ui.Button("Credits", root, control.gameObject, "OpenCredits");
+        GameObject uiSounds = Ui.Node("UISounds", root);
+        uiSounds.AddComponent<BoxCollider>();
+        uiSounds.AddComponent<UICheckbox>();
+        uiSounds.AddComponent<UISoundControl>().Type = SoundType.UI;
         return Host.MakePrefab(control.gameObject);
     }
 

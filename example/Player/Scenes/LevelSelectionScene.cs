@@ -11,7 +11,7 @@ public static class LevelSelectionScene
     public static void Build()
     {
         Transform root = Ui.Root();
-        Ui.Popups(root, PopupType.CONFIRMATION, PopupType.BATTLE_LOG);
+        Ui.Popups(root, PopupType.CONFIRMATION, PopupType.BATTLE_LOG, PopupType.SETTINGS, PopupType.CUSTOM);
         Ui.Add<HeroController>("HeroController").PrefabList = Prefabs.Heroes();
         LevelSelectionPath path = Ui.Add<LevelSelectionPath>("MapPath");
         path.Car = Ui.Node("Car", path.transform);
@@ -44,6 +44,7 @@ public static class LevelSelectionScene
         LevelSelectionScreen screen = Ui.Add<LevelSelectionScreen>("LevelSelection", root);
         screen.CarObject = path.Car;
         screen.FullScreenIcon = Ui.Sprite(Ui.Button("FullScreen", root, screen.gameObject, "SetFullScreen"), "icon_fullscreen_on");
+        Ui.Button("Settings", root, screen.gameObject, "ShowSettings");
         Ui.Button("Home", root, screen.gameObject, "GoHomeConfirmation");
         Ui.Button("Tutorial", root, screen.gameObject, "StartTutorialConfirmation");
         screen.Levels = new LevelSelectionScreen.LevelInfo[8];
@@ -129,6 +130,7 @@ public static class LevelSelectionScene
         log.SpecialInfoIcon = Ui.Sprite("SpecialIcon", log.SpecialInfo.transform, "");
         log.SpecialInfoName = Ui.Label("SpecialName", log.SpecialInfo.transform);
         log.SpecialInfoDescription = Ui.Label("SpecialDescription", log.SpecialInfo.transform);
+        Ui.Button("CloseSpecialInfo", log.SpecialInfo.transform, target, "CloseSpecialInfo");
         Ui.Button("HeroLeft", heroes, target, "ChangeHeroLeft");
         Ui.Button("HeroRight", heroes, target, "ChangeHeroRight");
         GameObject tabs = Ui.Node("Tabs", root);

@@ -51,6 +51,11 @@ public static class MenuScenes
         Ui.Button("NewGame", root, load.gameObject, "NewGame");
         Ui.Button("Continue", root, load.gameObject, "ContinueGame");
         Ui.Add<TimeComponent>("InternetTime");
+        AudioSource music = Ui.Add<AudioSource>("TitleMusic");
+        music.loop = true;
+        SoundSettingsFromTable table = music.gameObject.AddComponent<SoundSettingsFromTable>();
+        table.KeyInTable = "music_title";
+        table.AutoAddVolumeControl = true;
         Ui.Add<ChangeLanguage>("Language");
     }
 

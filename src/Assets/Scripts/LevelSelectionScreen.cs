@@ -125,6 +125,11 @@ public class LevelSelectionScreen : MonoBehaviour
         PopupManager.Instance.ShowPopup(info);
     }
     
+    public void ShowCredits()
+    {
+        PopupManager.Instance.ClosePopup();
+    }
+    
     private void GoHomeConfirmation()
     {
         if( CarObject )
