@@ -119,7 +119,7 @@ public class Session
 
     private void Show()
     {
-        m_output.WriteLine("scene: " + Application.loadedLevelName);
+        m_output.WriteLine("scene: " + Application.loadedLevelName + (Screen.fullScreen ? " (full screen)" : ""));
         GameObject[] live = Host.SceneObjects.Where(p_go => p_go.activeInHierarchy).ToArray();
         m_output.WriteLine("buttons: " + string.Join(", ", live.Where(p_go => (p_go.GetComponent<UIButtonMessage>() != null || p_go.GetComponent<UICheckbox>() != null) && (p_go.collider == null || p_go.collider.enabled)).Select(p_go => p_go.name)));
         foreach (GameObject go in live)

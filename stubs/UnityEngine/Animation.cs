@@ -12,7 +12,10 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length;
+        [SerializeField]
+        float m_length;
+
+        public float length { get { return m_length; } }
     }
 
     // Public fields: Instantiate copies them.
@@ -91,7 +94,10 @@ namespace UnityEngine
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
-        public float duration = 5f;
+        [SerializeField]
+        float m_duration = 5f;
+
+        public float duration { get { return m_duration; } }
         public float startLifetime = 5f;
         public bool enableEmission = true;
     }

@@ -3,7 +3,10 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length;
+        [SerializeField]
+        float m_length;
+
+        public float length { get { return m_length; } }
     }
 
     public class AudioListener : Behaviour

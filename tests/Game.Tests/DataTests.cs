@@ -128,6 +128,7 @@ namespace Game.Tests
             GameProfile copy = GameProfileController.Instance.Data;
             Assert.NotSame(profile, copy);
             Assert.Equal(new int[8], copy.Scores);
+            copy.CompletedAllMissions = null; // an older profile's
             copy.UpdateProfile(profile);
             Assert.True(copy.TutorialComplete);
             Assert.Equal(900, copy.Scores[7]);

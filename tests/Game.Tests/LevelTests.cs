@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -8,8 +9,6 @@ namespace Game.Tests
 {
     public class LevelTests
     {
-        private static readonly string LevelFive = string.Concat(Enumerable.Repeat("key Space;", 10));
-
         private static Character[] Characters(string p_name)
         {
             return UnityEngine.Object.FindObjectsOfType(typeof(Character)).Cast<Character>().Where(p_character => p_character.name.StartsWith(p_name)).ToArray();
@@ -74,6 +73,9 @@ namespace Game.Tests
             Assert.Contains("character TowerRanged(Clone): health 80, state TowerStateActivate, at (5.0, 0.0, 5.0)", shows[0]);
             Assert.DoesNotContain("character TowerRanged3: health 80,", shows[1]);
             Assert.Contains("character TowerRanged3: health 80,", shows[2]);
+
+            // A tower with no cannon pivot leaves its cannon alone.
+            Assert.DoesNotContain("Exception", Level("fall_1.1", "change;wait 1", () => ((Tower)Characters("TowerRanged1")[0]).TowerEnemy.CannonPivot = null));
         }
 
         [Fact]
@@ -104,6 +106,19 @@ namespace Game.Tests
             }
             Assert.Same(boss.BossPhases[1], boss.CurrentPhase);
             Assert.False(boss.EndAttackSummon);
+
+            // Below two thresholds the lower one's phase is taken; an empty phase slot is passed over.
+            BossPhase lowest = ScriptableObject.CreateInstance<BossPhase>();
+            Level("fall_1.4", "change;wait 1", () =>
+            {
+                boss = (Boss)GameController.Instance.EnemyBase;
+                lowest.AttackList = boss.BossPhases[1].AttackList;
+                lowest.HealthPercent = 25f;
+                boss.BossPhases = new[] { boss.BossPhases[0], boss.BossPhases[1], lowest, null };
+                boss.Init();
+                boss.CurrentStats.Health = 60f;
+            });
+            Assert.Same(lowest, ((Boss)GameController.Instance.EnemyBase).CurrentPhase);
         }
 
         [Fact]
@@ -111,12 +126,19 @@ namespace Game.Tests
         {
             Assert.Contains("Victory!", Level("fall_1.1", Idkfa + "key U;tap EnemyBase;wait 12"));
             Assert.Equal(1, GameController.Instance.EventTracker.BasesDestroyed);
-            string boss = Level("fall_1.4", Idkfa + "key U;tap BossFall;wait 12;show");
+            string boss = Level("fall_1.4", Idkfa + "key U;tap BossFall;wait 12;show;wait 33;show");
             Assert.Contains("Victory!", boss);
             Assert.Equal(1, GameController.Instance.EventTracker.BossesKilled);
             Assert.Contains("[page] AchievementUnityComm.doSendStat(202,1)", boss);
             Assert.Contains("label AchievementPopup(Clone)/BadgeName: The Bigger They Are", Shows(boss)[0]);
+            // A three-star score with the sub-goals left undone gives two stars.
+            Assert.Contains("sprite VictoryPopup(Clone)/Star2: star_on", Shows(boss)[1]);
+            Assert.DoesNotContain("Star3", Shows(boss)[1]);
             Assert.Contains("Victory!", Play.After(Level("fall_1.1", Idkfa + "key V"), "key V"));
+
+            // The camera stays at the enemy base's camera pivot.
+            Level("fall_1.1", Idkfa + "change;key V;wait 5", () => GameController.Instance.EnemyBase.transform.FindChild("pivots/camera").localPosition = new Vector3(-10f, 0f, 0f));
+            Assert.InRange(GameController.Instance.CameraController.transform.position.x, 4f, 6f);
         }
 
         [Fact]
@@ -140,6 +162,9 @@ namespace Game.Tests
             Assert.Contains("label VictoryPopup(Clone)/NewRecord: NEW RECORD!", Shows(output)[1]);
             Assert.Contains("[page] TopScoresModuleComm.onScore(" + score + ")", output);
             Assert.Contains("[profile service] stored the profile of player", Play.After(output, "key V"));
+
+            // A level with no event tracker saves and sends its score too.
+            Assert.Contains("[page] TopScoresModuleComm.onScore(", Level("fall_1.1", Idkfa + "change;key V", () => GameController.Instance.m_gameEventTracker = null));
         }
 
         [Fact]

@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -14,6 +18,12 @@ namespace Game.Tests
             Assert.Contains("[page] AchievementUnityComm.doUnityLoaded()", output);
             Assert.Contains("LoadController.ProfileLoaded: False", output);
             Assert.Contains("scene: login", Play.After(output, "show"));
+
+            // Without its config file the game still opens, with no profile.
+            output = Play.Run("", () => typeof(GameConfiguration).GetField("m_gamePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Singleton<GameConfiguration>.Instance, "file:///missing/"),
+                "change", "wait 2", "show");
+            Assert.Contains("LoadController.ProfileLoaded: False", output);
+            Assert.Contains("scene: login", Play.After(output, "show"));
         }
 
         [Fact]
@@ -24,6 +34,31 @@ namespace Game.Tests
             Assert.Contains("LoadPlayerProfile Response: {\"version\":1,\"data\":{", output);
             Assert.Contains("LoadController.ProfileLoaded: True", output);
             Assert.Contains("scene: title_screen", Play.After(output, "show"));
+
+            // A page that answers a frame later and never gives one cookie: its request times out and the boot goes on.
+            foreach (string cookie in new[] { "authid", "authpass" })
+            {
+                StringWriter text = new StringWriter();
+                TextWriter synced = TextWriter.Synchronized(text);
+                Session session = new Session(synced, "--logged-in");
+                Action<string, object[]> page = Host.ExternalCall;
+                List<Action> answers = new List<Action>();
+                Host.ExternalCall = (p_function, p_args) => answers.Add(() =>
+                {
+                    if (!(p_args.Length > 3 && p_args[3] is string[] && ((string[])p_args[3])[0] == cookie))
+                    {
+                        page(p_function, p_args);
+                    }
+                });
+                for (int i = 0; i < 60; i++)
+                {
+                    Action[] now = answers.ToArray();
+                    answers.Clear();
+                    Array.ForEach(now, p_answer => p_answer());
+                    session.Execute("wait 0.1");
+                }
+                Assert.Contains("LoadController.ProfileLoaded: ", Play.Text(synced, text));
+            }
         }
 
         [Fact]
@@ -50,9 +85,9 @@ namespace Game.Tests
         public void TitleSettingsSwitchMusicAndEffectsAndFullScreen()
         {
             string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "show", "click Settings", "click Music", "click SFX", "click SFX", "click UISounds", "wait 1", "show",
-                "click Music", "click UISounds", "wait 1", "show", "click Music", "click SettingsClose", "click FullScreen", "show");
+                "click Music", "click UISounds", "wait 1", "show", "click Music", "click SettingsClose", "click FullScreen", "show", "click FullScreen", "show");
             string[] shows = Play.Shows(output);
-            string settings = Play.After(output, "show");
+            string settings = shows[3];
             Assert.Contains("sound TitleMusic: playing, volume 1.0", shows[0]);
             Assert.Contains("label SettingsPopup(Clone)/MusicState: OFF", shows[1]);
             Assert.Contains("sprite SettingsPopup(Clone)/Music: switch_btn_off", shows[1]);
@@ -63,7 +98,16 @@ namespace Game.Tests
             Assert.Contains("click sounds: volume 1.0", shows[2]);
             Assert.DoesNotContain("popup:", settings);
             Assert.Contains("sprite UIRoot/FullScreen: fullscreen_off_icon", settings);
+            Assert.Contains("scene: title_screen (full screen)", settings);
+            Assert.Contains("sprite UIRoot/FullScreen: fullscreen_icon", shows[4]);
+            Assert.False(Screen.fullScreen);
             Assert.False(GameProfileController.Instance.Data.Music);
+
+            // A popup closed with its tween takes the background away; after CloseAll a new popup is the only one.
+            Play.Run("", () => WindowsManager.Instance.CurrentWindow.AddComponent<TweenPosition>(), "wait 2", "click PlayAsGuest", "wait 3", "click Settings", "change", "click SettingsClose", "wait 1");
+            Assert.DoesNotContain(Host.SceneObjects, p_go => p_go.name == "PopupBackground(Clone)" && p_go.activeInHierarchy);
+            Play.Run("", () => WindowsManager.Instance.CloseAll(), "wait 2", "click PlayAsGuest", "wait 3", "click Settings", "change", "wait 1", "click Settings");
+            Assert.Equal(-30f, WindowsManager.Instance.CurrentWindow.transform.localPosition.z);
         }
 
         [Fact]
@@ -121,12 +165,14 @@ namespace Game.Tests
         public void LevelSelectionSettingsCreditsAndHomeAsksThenGoesBackToTheTitle()
         {
             string output = Play.Run("", "wait 2", "click PlayAsGuest", "wait 3", "click Continue", "wait 3", "click Settings", "click Music", "show", "click SettingsClose", "show",
-                "click Settings", "click Credits", "show", "click Skip", "click Home", "show", "click Yes", "show");
+                "click Settings", "click Credits", "show", "click Skip", "click FullScreen", "click FullScreen", "click Home", "show", "click Yes", "show");
             string[] shows = Play.Shows(output);
             Assert.Contains("label SettingsPopup(Clone)/MusicState: OFF", shows[0]);
             Assert.DoesNotContain("popup:", shows[1]);
             Assert.Contains("popup: CreditsPopup(Clone)", shows[2]);
             Assert.Contains("label ConfirmationPopup(Clone)/Message: Back to Title Screen?", Play.After(output, "click Home"));
+            Assert.Contains("scene: level_selection\n", Play.After(output, "click Home").Replace("\r", ""));
+            Assert.Contains("sprite UIRoot/FullScreen: icon_fullscreen_on", Play.After(output, "click Home"));
             Assert.Contains("scene: title_screen", Play.After(output, "click Yes"));
         }
 

@@ -9,7 +9,15 @@ namespace Game.Tests
     {
         public const string Idkfa = "key I;key D;key K;key F;key A;";
 
+        public static readonly string LevelFive = string.Concat(Enumerable.Repeat("key Space;", 10));
+
         public static string Run(string p_args, params string[] p_commands)
+        {
+            return Run(p_args, null, p_commands);
+        }
+
+        /// <summary>As Run; the command "change" makes p_change to the running game, as a scene could have it.</summary>
+        public static string Run(string p_args, Action p_change, params string[] p_commands)
         {
             StringWriter output = new StringWriter();
             TextWriter synced = TextWriter.Synchronized(output);
@@ -17,7 +25,14 @@ namespace Game.Tests
             foreach (string command in p_commands)
             {
                 synced.WriteLine("> " + command);
-                session.Execute(command);
+                if (command == "change")
+                {
+                    p_change();
+                }
+                else
+                {
+                    session.Execute(command);
+                }
             }
             return Text(synced, output);
         }
@@ -32,9 +47,9 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the level p_scene, closes its intel popups, waits out the countdown, then runs p_commands (separated by ';').</summary>
-        public static string Level(string p_scene, string p_commands)
+        public static string Level(string p_scene, string p_commands, Action p_change = null)
         {
-            return Run("--scene " + p_scene, (Intro(p_scene) + p_commands).Split(';'));
+            return Run("--scene " + p_scene, p_change, (Intro(p_scene) + p_commands).Split(';'));
         }
 
         public static string Intro(string p_scene)

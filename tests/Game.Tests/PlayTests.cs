@@ -58,7 +58,8 @@ namespace Game.Tests
         public void AchievementsUnlockOnTheirEventsOnceSendTheirBadgesAndShowTheirPopups()
         {
             string output = Play.Run("--logged-in --profiles " + Play.Profiles(true, 2600, 2600, 2600, 2600, 2600, 2600, 2600, 2600), ("wait 3;click Settings;click Music;click Music;"
-                + "click SettingsClose;click Continue;wait 3;click Level8;click StartBattle;wait 14.5;click Close;click Close;wait 4;" + Idkfa + "key U;tap BossWinter;wait 40;show").Split(';'));
+                + "click SettingsClose;click Continue;wait 3;click Level8;click StartBattle;wait 14.5;click Close;click Close;wait 4;" + Idkfa + LevelFive + "click Swap;" + LevelFive
+                + "wait 60;key U;tap BossWinter;wait 40;show").Split(';'));
             Assert.Single(Regex.Matches(output, @"doSendStat\(200,1\)"));
             Assert.Contains("\"Achievements\":1}", output);
             foreach (int badge in new[] { 203, 204, 205, 206 })
@@ -80,6 +81,15 @@ namespace Game.Tests
             Assert.Contains("sound audio_music_fall_1: paused, volume 0.0", shows[2]);
             Assert.Contains("sound audio_music_fall_1: playing, volume 0.0", shows[3]);
             Assert.Matches(@"sound audio_click_\d+: playing, volume 0.0", shows[3]);
+
+            // A sound with a follow-up plays it after itself, then both sources go back to the pool.
+            shows = Shows(Level("fall_1.1", "change;wait 1.5;show;wait 2;show", () =>
+            {
+                SoundManager.GetByKey("projector_end").FollowedBy = "projector_slide_change";
+                SoundManager.PlaySound("projector_end");
+            }));
+            Assert.Matches(@"sound audio_projector_slide_change_\d+: playing", shows[0]);
+            Assert.DoesNotContain("sound audio_projector", shows[1]);
         }
 
         [Fact]

@@ -113,7 +113,7 @@ public static class LevelScenes
                 Prefabs.Stats(300f, 0f, 4.5f, 0, 0, 500), null, Prefabs.Attack("base_shot", 6f, 4.5f, 1.5f, true));
             Prefabs.Node("camera", Prefabs.Node("pivots", enemyBase.transform).transform);
             wall = Ui.Add<EnemyWall>("EnemyWall");
-            Ui.Add<Animation>("WallAnimation", wall.transform).AddClip(new AnimationClip { name = wall.WallAnimation, length = 1f }, wall.WallAnimation);
+            Ui.Add<Animation>("WallAnimation", wall.transform).AddClip(Ui.Clip<AnimationClip>(wall.WallAnimation, 1f), wall.WallAnimation);
             wall.DisableObjectOnDestroy = Ui.Node("WallBlock", wall.transform);
             wall.DisableObjectOnDestroy.AddComponent<exSprite>();
             wall.DisableObjectOnDestroy.AddComponent<NavMeshObstacle>();

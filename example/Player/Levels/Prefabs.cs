@@ -238,7 +238,7 @@ public static class Prefabs
             effect.AddComponent<exSprite>();
             effect.AddComponent<GameEffect>().MoveToEffects = true;
             ParticleSystem sparks = Node("sparks", effect.transform).AddComponent<ParticleSystem>();
-            sparks.duration = 1f;
+            Ui.Set(sparks, "m_duration", 1f);
             sparks.startLifetime = 0.5f;
             return effect;
         });

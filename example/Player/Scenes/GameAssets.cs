@@ -48,7 +48,7 @@ public static class GameAssets
             SoundTableCategory category = manager.SoundTable[i] = new SoundTableCategory { Name = Sounds[i][0], Sounds = new SoundTableItem[Sounds[i].Length - 1] };
             for (int j = 1; j < Sounds[i].Length; j++)
             {
-                AudioClip clip = new AudioClip { name = Sounds[i][j], length = i < 2 ? 60f : 1f };
+                AudioClip clip = Ui.Clip<AudioClip>(Sounds[i][j], i < 2 ? 60f : 1f);
                 category.Sounds[j - 1] = new SoundTableItem { Key = Sounds[i][j], Clip = clip, Type = type, Loop = i < 2, Volume = 1f };
             }
         }

@@ -151,6 +151,6 @@ public static class LevelSelectionScene
 
     private static void AddClip(Animation p_animation, string p_name)
     {
-        p_animation.AddClip(new AnimationClip { name = p_name, length = 0.5f }, p_name);
+        p_animation.AddClip(Ui.Clip<AnimationClip>(p_name, 0.5f), p_name);
     }
 }

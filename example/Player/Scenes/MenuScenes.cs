@@ -67,7 +67,7 @@ public static class MenuScenes
         loader.FinalDelay = 0.5f;
         LoadingScreen screen = loader.gameObject.AddComponent<LoadingScreen>();
         screen.NumberOfHints = 5;
-        screen.LoadingHint = Ui.Label("Hint", root, "", true);
+        screen.LoadingHint = Ui.Label("Hint", root);
         Ui.Sprite("Fade", root, "black").gameObject.AddComponent<TransitionControllerNGUI>();
         Ui.Sprite("Spinner", root, "loading_icon").gameObject.AddComponent<Rotator>().Axis = Vector3.forward;
     }

@@ -93,6 +93,14 @@ public static class Ui
         return control;
     }
 
+    /// <summary>A clip asset (AnimationClip, AudioClip) of p_length seconds: the engine only reads a clip's length, the asset file holds it.</summary>
+    public static T Clip<T>(string p_name, float p_length) where T : UnityEngine.Object, new()
+    {
+        T clip = new T { name = p_name };
+        Set(clip, "m_length", p_length);
+        return clip;
+    }
+
     /// <summary>Sets a serialized field by name, as the scene file does.</summary>
     public static void Set(object p_target, string p_field, object p_value)
     {

@@ -33,8 +33,11 @@ public class CNApplicationLoadController : MonoBehaviour
 
                 CNProfileLoader.Instance.OnProfileLoaded += ProfileLoaded;
                 CNProfileLoader.Instance.LoadProfile();
+                yield break;
             }
         }
+        Debug.LogError("Failed to load the configuration file " + CONFIG_FILE_LOCATION + ": " + con.error);
+        ProfileLoaded(false);
 	}
 
     protected void ProfileLoaded(bool p_success)

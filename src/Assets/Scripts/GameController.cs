@@ -520,7 +520,10 @@ public class GameController : MonoBehaviour {
 
                     GameProfileController.Instance.Data.CompletedAllMissions[levelId] = GoalController.Instance.MainGoal.GoalCompleted && 
                         GoalController.Instance.SubGoals[0].GoalCompleted && GoalController.Instance.SubGoals[1].GoalCompleted;
-                    GameProfileController.Instance.Data.MinionsKilled[levelId] = m_gameEventTracker.MinionsKilled;
+                    if (m_gameEventTracker != null)
+                    {
+                        GameProfileController.Instance.Data.MinionsKilled[levelId] = m_gameEventTracker.MinionsKilled;
+                    }
                     GameProfileController.Instance.Data.LevelDuration[levelId].Value = _timeGameplay;
 
                     GameProfileController.Instance.SaveProfile(true);

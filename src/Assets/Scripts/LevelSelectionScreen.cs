@@ -104,7 +104,7 @@ public class LevelSelectionScreen : MonoBehaviour
         if (Screen.fullScreen)
         {
             Screen.fullScreen = false;
-            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, false);
             FullScreenIcon.spriteName = "icon_fullscreen_on";
         }
         else

@@ -413,7 +413,8 @@ public class VictoryScreen : MonoBehaviour
                 PopsSpriteAnimation.Play(PopsMagicAnimation);
             }
 
-            if (!ThirdStar.activeInHierarchy && (int) result >= m_threeStarScore)
+            if (!ThirdStar.activeInHierarchy && (int) result >= m_threeStarScore && GoalController.Instance.MainGoal.GoalCompleted &&
+                GoalController.Instance.SubGoals[0].GoalCompleted && GoalController.Instance.SubGoals[1].GoalCompleted)
             {
                 ThirdStar.SetActive(true);
                 m_waitTime = m_popsAnimationLength;
@@ -448,6 +449,7 @@ public class VictoryScreen : MonoBehaviour
                     ThirdStar.SetActive(true);
                     m_waitTime = m_popsAnimationLength;
                     PopsSpriteAnimation.Play(PopsMagicAnimation);
+                    GameEventController.FireEvent(GameEventType.Score3Stars, new object[] { Application.loadedLevelName.GetLevelName() });
                 }
 
                 if( PopsSpriteAnimation != null )

@@ -344,7 +344,7 @@ public class SoundManager : MonoBehaviour
 
         source.Stop();
 
-        float itemLength = item.Clip.length;
+        float itemLength = item.Clip.length / p_speed;
 
         if (string.IsNullOrEmpty(item.FollowedBy))
         {
@@ -406,6 +406,15 @@ public class SoundManager : MonoBehaviour
             source.SetScheduledEndTime(AudioSettings.dspTime + itemLength);
 
             source2.PlayScheduled(AudioSettings.dspTime + itemLength);
+
+            yield return new WaitForSeconds(itemLength);
+            SoundStoppage(source);
+
+            if (!item.Loop)
+            {
+                yield return new WaitForSeconds(item.Clip.length / source2.pitch);
+                SoundStoppage(source2);
+            }
         }
     }
 

@@ -18,6 +18,7 @@ public class TimeComponent : MonoBehaviour
 
     private Thread m_loadThread;
     private Thread m_timerThread;
+    private volatile bool m_destroyed;
 
     public void Start()
     {
@@ -38,9 +39,10 @@ public class TimeComponent : MonoBehaviour
 
     public void OnTimerThread()
     {
+        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
         while (true)
         {
-            Elapsed += 0.005f;
+            Elapsed = (float)watch.Elapsed.TotalSeconds;
 
             Thread.Sleep(5);
         }
@@ -79,6 +81,7 @@ public class TimeComponent : MonoBehaviour
 
     public void OnDestroy()
     {
+        m_destroyed = true;
         if (m_loadThread.IsAlive)
         {
             m_loadThread.Abort();
@@ -111,7 +114,7 @@ public class TimeComponent : MonoBehaviour
             return; // the request of a destroyed clock, aborted by OnDestroy
         }
 
-        if (!gameObject)
+        if (m_destroyed)
         {
             return;
         }
@@ -124,7 +127,10 @@ public class TimeComponent : MonoBehaviour
             string sTime = Regex.Match(html, @">\d+:\d+:\d+<").Value;
             string sDate = Regex.Match(html, @">\w+,\s\w+\s\d+,\s\d+<").Value;
 
-			dateTime = System.DateTime.Parse((sDate + " " + sTime).Replace(">", string.Empty).Replace("<", string.Empty));
+			if (!DateTime.TryParse((sDate + " " + sTime).Replace(">", string.Empty).Replace("<", string.Empty), out dateTime))
+			{
+				dateTime = DateTime.UtcNow;
+			}
         }
 
         Time = dateTime;

@@ -338,12 +338,16 @@ public class BattleLog : MonoBehaviour
 	
 	IEnumerator DisableSpriteAfterAnimationCR()
 	{
-		while( m_previousSpriteAnimation.transform.parent.animation.isPlaying )
+		exSpriteAnimation previousSpriteAnimation = m_previousSpriteAnimation;
+		while( previousSpriteAnimation.transform.parent.animation.isPlaying )
 		{
 			yield return new WaitForEndOfFrame();
 		}
 		
-		m_previousSpriteAnimation.gameObject.SetActive(false);
+		if( previousSpriteAnimation != m_spriteAnimation )
+		{
+			previousSpriteAnimation.gameObject.SetActive(false);
+		}
 	}
 
     public void ChangeHeroLeft()

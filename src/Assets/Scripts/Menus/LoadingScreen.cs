@@ -23,7 +23,7 @@ public class LoadingScreen : MonoBehaviour {
 		}
 		int selector = (int)(UnityEngine.Random.Range(1f, (float)NumberOfHints));
 		string localize = "loadLevel_hint_" + selector.ToString("00");
-		LoadingHint.text = localize;
+		LoadingHint.text = Localization.Localize(localize);
 
 	}
 	#endregion

@@ -35,7 +35,7 @@ public class TitleScreen : MonoBehaviour {
 	public void SetFullScreen(){
 		if(Screen.fullScreen){
 			Screen.fullScreen = false;
-			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, false);
 			FullScreenIcon.spriteName = "fullscreen_icon";
 		}
 		else{

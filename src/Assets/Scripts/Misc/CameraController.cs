@@ -133,7 +133,7 @@ public class CameraController : MonoBehaviour
             // Damp the height
             newPosition.y = currentHeight;
             transform.position = newPosition;
-            if (_time >= TimeToFollow || _fixedPosition)
+            if (_time >= TimeToFollow && !_fixedPosition)
             {
                 _followTarget = true;
                 _time = 0;

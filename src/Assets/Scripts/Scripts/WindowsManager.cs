@@ -162,6 +162,8 @@ public class WindowsManager : MonoBehaviour {
 			window.transform.parent = null;
 			Destroy(window);
 		}
+		m_listWindows.Clear();
+		m_currentWindow = null;
 		if(_background){
 			_background.SetActive(false);
 		}
@@ -199,7 +201,6 @@ public class WindowsManager : MonoBehaviour {
 		else{
 			DestroyCurrentWindow();
 		}
-		Reorder();
 	}
 
 	private void DestroyCurrentWindow () {
@@ -215,6 +216,7 @@ public class WindowsManager : MonoBehaviour {
 			else{
 				m_currentWindow = null;
 			}
+			Reorder();
 		}
 	}
 	#endregion

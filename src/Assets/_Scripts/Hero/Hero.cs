@@ -399,7 +399,7 @@ public class Hero : Character
 			//get the target attacked by someone else			
 			//likewise if by some change someone else will choose the same target overriding this				
 			var t = GetAttackTarget();		
-			if(t.TargetCharacter == (Character)this)
+			if(t != null && t.TargetCharacter == (Character)this)
 				TargetCharacter = t;			
 		}
 	}

@@ -28,7 +28,7 @@ public class LoadLevel : MonoBehaviour {
 	public void SetFullScreen(){
 		if(Screen.fullScreen){
 			Screen.fullScreen = false;
-			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, false);
 			fullscreenIcon.spriteName = "icon_fullscreen_on";
 		}
 		else{

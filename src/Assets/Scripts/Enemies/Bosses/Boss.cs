@@ -114,6 +114,10 @@ public class Boss : Character
         BossPhase nextPhase = null;
         foreach (BossPhase phase in BossPhases)
         {
+            if (phase == null)
+            {
+                continue;
+            }
             if (phase.HealthPercent > 0)
             {
                 // On verifie si on est dans la bonne tranche de points de vie
@@ -122,7 +126,7 @@ public class Boss : Character
                     // On verifie d'abord si le seuil d'évolution est plus bas (plus "évolué")
                     if (nextPhase != null)
                     {
-                        if (nextPhase.HealthPercent > 0 && phase.HealthPercent < nextPhase.HealthPercent)
+                        if (nextPhase.HealthPercent > 0 && phase.HealthPercent > nextPhase.HealthPercent)
                         {
                             continue;
                         }

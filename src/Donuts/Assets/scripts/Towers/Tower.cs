@@ -81,6 +81,14 @@ public class Tower : Character
 		}
 
 		private void RotateCannonTowardsTarget() {
+				if (m_isEnemy && TowerEnemy.CannonPivot == null) {
+						return;
+				}
+
+				if (!m_isEnemy && TowerHero.CannonPivot == null) {
+						return;
+				}
+
 				if (m_targetCharacter == null) {
 						// Reset to original rotation
 						if (m_isEnemy) {
@@ -88,14 +96,6 @@ public class Tower : Character
 						} else {
 								TowerHero.CannonPivot.localRotation = Quaternion.identity;
 						}
-						return;
-				}
-
-				if (m_isEnemy && TowerEnemy.CannonPivot == null) {
-						return;
-				}
-
-				if (!m_isEnemy && TowerHero.CannonPivot == null) {
 						return;
 				}
 

@@ -122,6 +122,7 @@ public class GameProfile : ScriptableObject {
 		if(p.CompletedAllMissions == null) {
 			CompletedAllMissions = new bool[Enum.GetValues(typeof(LevelName)).Length];
 		} else {
+			CompletedAllMissions = CompletedAllMissions ?? new bool[Enum.GetValues(typeof(LevelName)).Length];
 			Array.Copy(p.CompletedAllMissions, CompletedAllMissions, p.CompletedAllMissions.Length);
 		}
 		DebugLog("[UPDATE FINISHED] " + this.ToString());

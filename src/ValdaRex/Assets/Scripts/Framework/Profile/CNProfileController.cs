@@ -392,15 +392,15 @@ public class CNProfileController : MonoBehaviour {
 	private void TEGidResult(string p_result) {
 		if (!IsResult (COOKIE_REQUEST))
 			return;
-		OnTEGIdReceived(p_result);
 		m_cookieName = string.Empty;
+		OnTEGIdReceived(p_result);
 	}
 
 	private void AuthIdResult(string p_result) {
 		if (!IsResult(COOKIE_REQUEST))
 			return;
-		OnAuthIdReceived(p_result);
 		m_cookieName = string.Empty;
+		OnAuthIdReceived(p_result);
 	}
 
 	private void AuthPassResult(string p_result) {
