@@ -413,8 +413,10 @@ public class VictoryScreen : MonoBehaviour
                 PopsSpriteAnimation.Play(PopsMagicAnimation);
             }
 
-            if (!ThirdStar.activeInHierarchy && (int) result >= m_threeStarScore && GoalController.Instance.MainGoal.GoalCompleted &&
-                GoalController.Instance.SubGoals[0].GoalCompleted && GoalController.Instance.SubGoals[1].GoalCompleted)
+            bool win = GoalController.Instance.MainGoal.GoalCompleted &&
+                        GoalController.Instance.SubGoals[0].GoalCompleted &&
+                        GoalController.Instance.SubGoals[1].GoalCompleted;
+            if (!ThirdStar.activeInHierarchy && win && (int) result >= m_threeStarScore)
             {
                 ThirdStar.SetActive(true);
                 m_waitTime = m_popsAnimationLength;
@@ -441,9 +443,6 @@ public class VictoryScreen : MonoBehaviour
                     m_waitTime = m_popsAnimationLength;
                     PopsSpriteAnimation.Play(PopsMagicAnimation);
                 }
-                bool win = GoalController.Instance.MainGoal.GoalCompleted &&
-                            GoalController.Instance.SubGoals[0].GoalCompleted &&
-                            GoalController.Instance.SubGoals[1].GoalCompleted;
                 if (!ThirdStar.activeInHierarchy && win && m_finalScore >= m_threeStarScore)
                 {
                     ThirdStar.SetActive(true);
