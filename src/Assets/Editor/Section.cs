@@ -22,14 +22,14 @@ public class Section : MonoBehaviour
 	public bool DoGenerateMesh = true;
 	private Section[] m_lastPrevious = new Section[0];
 	private Section[] m_lastNext = new Section[0];
-	private Section[] m_cleanPrevious
+	private Section[] CleanPrevious
 	{
 		get
 		{
 			return this.CleanArray<Section>(this.Previous);
 		}
 	}
-	private Section[] m_cleanNext
+	private Section[] CleanNext
 	{
 		get
 		{
@@ -64,20 +64,20 @@ public class Section : MonoBehaviour
 	}
 	public Vector3 GetGradientAtPercent(float percent)
 	{
-		float num = Mathf.Clamp01(percent - 0.005f);
-		float num2 = Mathf.Clamp01(percent + 0.005f);
-		if (Mathf.Abs(num2 - num) < 0.005f)
+		float lowPercent = Mathf.Clamp01(percent - 0.005f);
+		float highPercent = Mathf.Clamp01(percent + 0.005f);
+		if (Mathf.Abs(highPercent - lowPercent) < 0.005f)
 		{
-			if (num < 0.5f)
+			if (lowPercent < 0.5f)
 			{
-				num2 += 0.005f;
+				highPercent += 0.005f;
 			}
 			else
 			{
-				num -= 0.005f;
+				lowPercent -= 0.005f;
 			}
 		}
-		return this.GetAtPercent(num2) - this.GetAtPercent(num);
+		return this.GetAtPercent(highPercent) - this.GetAtPercent(lowPercent);
 	}
 	private void Process()
 	{
@@ -98,28 +98,28 @@ public class Section : MonoBehaviour
 		this.m_processedPath = this.GetPath();
 		this.m_processedPoints = iTween.PathControlPointGenerator(this.m_processedPath);
 		this.m_piecesLengths = new float[this.m_processedPath.Length];
-		int num = 20;
-		Vector3 vector = iTween.Interp(this.m_processedPoints, 0f);
+		int samplesPerPiece = 20;
+		Vector3 previousPoint = iTween.Interp(this.m_processedPoints, 0f);
 		for (int i = 0; i < this.m_processedPath.Length - 1; i++)
 		{
-			float num2 = 0f;
-			int num3;
+			float pieceLength = 0f;
+			int firstSample;
 			if (i == 0)
 			{
-				num3 = 1;
+				firstSample = 1;
 			}
 			else
 			{
-				num3 = 0;
+				firstSample = 0;
 			}
-			for (int j = num3; j < num; j++)
+			for (int j = firstSample; j < samplesPerPiece; j++)
 			{
-				float num4 = ((float)i + (float)j / (float)num) / (float)(this.m_processedPath.Length - 1);
-				Vector3 vector2 = iTween.Interp(this.m_processedPoints, num4);
-				num2 += Vector3.Distance(vector, vector2);
-				vector = vector2;
+				float percent = (i + (float)j / samplesPerPiece) / (this.m_processedPath.Length - 1);
+				Vector3 point = iTween.Interp(this.m_processedPoints, percent);
+				pieceLength += Vector3.Distance(previousPoint, point);
+				previousPoint = point;
 			}
-			this.m_piecesLengths[i + 1] = num2;
+			this.m_piecesLengths[i + 1] = pieceLength;
 			this.m_piecesLengths[i + 1] += this.m_piecesLengths[i];
 		}
 	}
@@ -133,79 +133,79 @@ public class Section : MonoBehaviour
 		{
 			return 1f;
 		}
-		int num = Array.BinarySearch<float>(this.m_piecesLengths, position);
-		if (num < 0)
+		int index = Array.BinarySearch<float>(this.m_piecesLengths, position);
+		if (index < 0)
 		{
-			num = ~num;
+			index = ~index;
 		}
-		return ((float)(num - 1) + (position - this.m_piecesLengths[num - 1]) / (this.m_piecesLengths[num] - this.m_piecesLengths[num - 1])) / (float)(this.m_piecesLengths.Length - 1);
+		return ((index - 1) + (position - this.m_piecesLengths[index - 1]) / (this.m_piecesLengths[index] - this.m_piecesLengths[index - 1])) / (this.m_piecesLengths.Length - 1);
 	}
 	private Vector3[] GetPath()
 	{
-		int num = this.Nodes.Length;
-		int num2 = 0;
-		int num3 = 0;
-		if (this.m_cleanPrevious.Length == 1)
+		int pointCount = this.Nodes.Length;
+		int previousCount = 0;
+		int nextCount = 0;
+		if (this.CleanPrevious.Length == 1)
 		{
-			num2 = Mathf.Min(1, this.m_cleanPrevious[0].Nodes.Length);
-			num += num2;
+			previousCount = Mathf.Min(1, this.CleanPrevious[0].Nodes.Length);
+			pointCount += previousCount;
 		}
-		if (this.m_cleanNext.Length == 1)
+		if (this.CleanNext.Length == 1)
 		{
-			num3 = Mathf.Min(1, this.m_cleanNext[0].Nodes.Length);
-			num += num3;
+			nextCount = Mathf.Min(1, this.CleanNext[0].Nodes.Length);
+			pointCount += nextCount;
 		}
-		Vector3[] array = new Vector3[num];
-		Vector3 a = Vector3.zero;
-		for (int i = 0; i < num2; i++)
+		Vector3[] path = new Vector3[pointCount];
+		Vector3 offset = Vector3.zero;
+		for (int i = 0; i < previousCount; i++)
 		{
-			array[i] = this.m_cleanPrevious[0].Nodes[this.m_cleanPrevious[0].Nodes.Length - num2 + i].transform.position + a;
+			path[i] = this.CleanPrevious[0].Nodes[this.CleanPrevious[0].Nodes.Length - previousCount + i].transform.position + offset;
 		}
 		for (int j = 0; j < this.Nodes.Length; j++)
 		{
-			array[num2 + j] = this.Nodes[j].transform.position + a;
+			path[previousCount + j] = this.Nodes[j].transform.position + offset;
 		}
-		for (int k = 0; k < num3; k++)
+		for (int k = 0; k < nextCount; k++)
 		{
-			array[num2 + this.Nodes.Length + k] = this.m_cleanNext[0].Nodes[k].transform.position + a;
+			path[previousCount + this.Nodes.Length + k] = this.CleanNext[0].Nodes[k].transform.position + offset;
 		}
-		return array;
+		return path;
 	}
 	private void GetBorders(out Vector3[] p_left, out Vector3[] p_right)
 	{
-		int num = 0;
-		if (this.m_cleanPrevious.Length == 1)
+		int previousCount = 0;
+		if (this.CleanPrevious.Length == 1)
 		{
-			num = 1;
+			previousCount = 1;
 		}
 		Vector3[] path = this.GetPath();
 		p_left = new Vector3[path.Length];
 		p_right = new Vector3[path.Length];
-		Vector3 a = 0.2f * Vector3.up;
+		Vector3 heightOffset = 0.2f * Vector3.up;
 		for (int i = 0; i < path.Length; i++)
 		{
 			Vector3 up = Vector3.up;
-			Vector3 gradientAtPercent = this.GetGradientAtPercent((float)i / (float)(path.Length - 1));
-			Vector3 normalized = (-Vector3.Cross(up, gradientAtPercent)).normalized;
-			Vector3 normalized2 = Vector3.Cross(up, gradientAtPercent).normalized;
+			Vector3 gradientAtPercent = this.GetGradientAtPercent((float)i / (path.Length - 1));
+			Vector3 leftNormal = (-Vector3.Cross(up, gradientAtPercent)).normalized;
+			Vector3 rightNormal = Vector3.Cross(up, gradientAtPercent).normalized;
 			Node node;
-			if (i < num)
+			if (i < previousCount)
 			{
-				node = this.m_cleanPrevious[0].Nodes[this.m_cleanPrevious[0].Nodes.Length - 1];
+				node = this.CleanPrevious[0].Nodes[this.CleanPrevious[0].Nodes.Length - 1];
 			}
 			else
 			{
-				if (i - num >= this.Nodes.Length)
+				if (i - previousCount >= this.Nodes.Length)
 				{
-					node = this.m_cleanNext[0].Nodes[0];
+					node = this.CleanNext[0].Nodes[0];
 				}
 				else
 				{
-					node = this.Nodes[i - num];
+					node = this.Nodes[i - previousCount];
 				}
 			}
-			p_left[i] = node.transform.position + node.Width / 2f * normalized + a;
-			p_right[i] = node.transform.position + node.Width / 2f * normalized2 + a;
+			p_left[i] = node.transform.position + node.Width / 2f * leftNormal + heightOffset;
+			p_right[i] = node.transform.position + node.Width / 2f * rightNormal + heightOffset;
 		}
 	}
 	private void GenerateMesh()
@@ -218,74 +218,70 @@ public class Section : MonoBehaviour
 		{
 			base.gameObject.AddComponent<MeshRenderer>();
 		}
-		MeshFilter component = base.GetComponent<MeshFilter>();
-		Mesh mesh = component.sharedMesh;
+		MeshFilter meshFilter = base.GetComponent<MeshFilter>();
+		Mesh mesh = meshFilter.sharedMesh;
 		if (mesh == null)
 		{
 			mesh = new Mesh();
 		}
 		mesh.name = "_mesh for " + base.name;
-		Vector3[] p_left;
-		Vector3[] p_right;
-		this.GetBorders(out p_left, out p_right);
-		Vector3[] array = iTween.PathControlPointGenerator(p_left);
-		Vector3[] array2 = iTween.PathControlPointGenerator(p_right);
-		float num = 0.2f / this.Length;
-		Vector3 vector = -0.15f * Vector3.up;
-		int num2 = Mathf.CeilToInt(1f + 1f / num) * 2;
-		Vector3[] array3 = new Vector3[num2];
-		Vector2[] array4 = new Vector2[num2];
-		float num3 = 0f;
-		for (int i = 0; i < num2; i += 2)
+		Vector3[] left;
+		Vector3[] right;
+		this.GetBorders(out left, out right);
+		Vector3[] leftPoints = iTween.PathControlPointGenerator(left);
+		Vector3[] rightPoints = iTween.PathControlPointGenerator(right);
+		float step = 0.2f / this.Length;
+		Vector3 depthOffset = -0.15f * Vector3.up;
+		int vertexCount = Mathf.CeilToInt(1f + 1f / step) * 2;
+		Vector3[] vertices = new Vector3[vertexCount];
+		Vector2[] uvs = new Vector2[vertexCount];
+		float percent = 0f;
+		for (int i = 0; i < vertexCount; i += 2)
 		{
-			array3[i] = iTween.Interp(array, num3) + vector;
-			array3[i + 1] = iTween.Interp(array2, num3) + vector;
-			array3[i] = base.transform.InverseTransformPoint(array3[i]);
-			array3[i + 1] = base.transform.InverseTransformPoint(array3[i + 1]);
-			array4[i] = new Vector2(array3[i].x, array3[i].z);
-			array4[i + 1] = new Vector2(array3[i + 1].x, array3[i + 1].z);
-			num3 += num;
+			vertices[i] = iTween.Interp(leftPoints, percent) + depthOffset;
+			vertices[i + 1] = iTween.Interp(rightPoints, percent) + depthOffset;
+			vertices[i] = base.transform.InverseTransformPoint(vertices[i]);
+			vertices[i + 1] = base.transform.InverseTransformPoint(vertices[i + 1]);
+			uvs[i] = new Vector2(vertices[i].x, vertices[i].z);
+			uvs[i + 1] = new Vector2(vertices[i + 1].x, vertices[i + 1].z);
+			percent += step;
 		}
-		int num4 = Mathf.CeilToInt(1f / num) * 6;
-		int[] array5 = new int[num4];
-		for (int j = 0; j < num4; j += 6)
+		int indexCount = Mathf.CeilToInt(1f / step) * 6;
+		int[] indices = new int[indexCount];
+		for (int j = 0; j < indexCount; j += 6)
 		{
-			int num5 = j / 6;
-			array5[j] = 2 * num5 + 2;
-			array5[j + 1] = 2 * num5 + 1;
-			array5[j + 2] = 2 * num5;
-			array5[j + 3] = 2 * num5 + 3;
-			array5[j + 4] = 2 * num5 + 1;
-			array5[j + 5] = 2 * num5 + 2;
+			int quad = j / 6;
+			indices[j] = 2 * quad + 2;
+			indices[j + 1] = 2 * quad + 1;
+			indices[j + 2] = 2 * quad;
+			indices[j + 3] = 2 * quad + 3;
+			indices[j + 4] = 2 * quad + 1;
+			indices[j + 5] = 2 * quad + 2;
 		}
 		mesh.triangles = null;
-		mesh.vertices = array3;
-		mesh.uv = array4;
-		mesh.SetIndices(array5, MeshTopology.Triangles, 0);
-		component.mesh = mesh;
+		mesh.vertices = vertices;
+		mesh.uv = uvs;
+		mesh.SetIndices(indices, MeshTopology.Triangles, 0);
+		meshFilter.mesh = mesh;
 	}
 	private void OnDrawGizmos()
 	{
 		this.ProcessPath();
 		iTween.DrawPath(this.GetPath(), Color.cyan);
-		Vector3[] array;
-		Vector3[] array2;
-		this.GetBorders(out array, out array2);
-		iTween.DrawPath(array, Color.cyan);
-		iTween.DrawPath(array2, Color.cyan);
-		Vector3[] array3 = array;
-		for (int i = 0; i < array3.Length; i++)
+		Vector3[] left;
+		Vector3[] right;
+		this.GetBorders(out left, out right);
+		iTween.DrawPath(left, Color.cyan);
+		iTween.DrawPath(right, Color.cyan);
+		foreach (Vector3 center in left)
 		{
-			Vector3 center = array3[i];
 			Gizmos.color = Color.red;
 			Gizmos.DrawSphere(center, 0.05f);
 		}
-		array3 = array2;
-		for (int i = 0; i < array3.Length; i++)
+		foreach (Vector3 center in right)
 		{
-			Vector3 center2 = array3[i];
 			Gizmos.color = Color.red;
-			Gizmos.DrawSphere(center2, 0.05f);
+			Gizmos.DrawSphere(center, 0.05f);
 		}
 	}
 	private bool CompareArrays<T>(T[] p_prev, T[] p_next) where T : class
@@ -331,17 +327,17 @@ public class Section : MonoBehaviour
 	}
 	private T[] RemoveFromArray<T>(T[] p_array, T p_value)
 	{
-		int num = Array.IndexOf<T>(p_array, p_value);
-		if (num == -1)
+		int index = Array.IndexOf<T>(p_array, p_value);
+		if (index == -1)
 		{
 			return p_array;
 		}
 		T[] array = new T[p_array.Length - 1];
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < index; i++)
 		{
 			array[i] = p_array[i];
 		}
-		for (int j = num; j < p_array.Length - 1; j++)
+		for (int j = index; j < p_array.Length - 1; j++)
 		{
 			array[j] = p_array[j + 1];
 		}
@@ -363,10 +359,10 @@ public class Section : MonoBehaviour
 	{
 		Node node = new GameObject("_node").AddComponent<Node>();
 		node.transform.parent = base.transform;
-		Vector3 vector = 3f * Vector3.forward;
+		Vector3 offset = 3f * Vector3.forward;
 		if (this.Nodes.Length > 1)
 		{
-			vector = 3f * this.GetGradientAtPercent((float)(p_position + 0.5f) / (float)(this.GetPath().Length - 1)).normalized;
+			offset = 3f * this.GetGradientAtPercent((p_position + 0.5f) / (this.GetPath().Length - 1)).normalized;
 		}
 		if (this.Nodes.Length == 0)
 		{
@@ -374,7 +370,7 @@ public class Section : MonoBehaviour
 		}
 		else
 		{
-			node.transform.localPosition = this.Nodes[this.Nodes.Length - 1].transform.localPosition + vector;
+			node.transform.localPosition = this.Nodes[this.Nodes.Length - 1].transform.localPosition + offset;
 		}
 		this.AddNode(node, p_position);
 	}
