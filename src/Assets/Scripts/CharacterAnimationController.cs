@@ -65,7 +65,7 @@ public class CharacterAnimationController : MonoBehaviour {
             }
             else
             {
-                if (_sprite.isHFlipped == true)
+                if (_sprite.isHFlipped)
                 {
                     _sprite.HFlip();
                 }
@@ -75,7 +75,7 @@ public class CharacterAnimationController : MonoBehaviour {
         {
             if(DefaultOrientationRight)
             {
-                if (flipped == true)
+                if (flipped)
                 {
                     _sprite.HFlip();
                 }
@@ -92,10 +92,10 @@ public class CharacterAnimationController : MonoBehaviour {
 
     public void PlayAnimation(CharacterAnimation.CharacterAnimationState p_state)            
     {
-        string p_animation = GetAnimationState(p_state);
-        if (!string.IsNullOrEmpty(p_animation))
+        string animationName = GetAnimationState(p_state);
+        if (!string.IsNullOrEmpty(animationName))
         {
-            this.PlayAnimation(p_animation);
+            this.PlayAnimation(animationName);
         }
     }
 
@@ -170,10 +170,10 @@ public class CharacterAnimationController : MonoBehaviour {
 
     public bool IsPlaying(CharacterAnimation.CharacterAnimationState p_state)
     {
-        string p_animation = GetAnimationState(p_state);
-        if (!string.IsNullOrEmpty(p_animation))
+        string animationName = GetAnimationState(p_state);
+        if (!string.IsNullOrEmpty(animationName))
         {
-            return IsPlaying(p_animation);
+            return IsPlaying(animationName);
         }
 
         return false;
@@ -213,53 +213,50 @@ public class CharacterAnimationController : MonoBehaviour {
 
     public float GetAnimationLength(string p_animation)
     {
-        float p_result = -1f;
+        float length = -1f;
 
         if (IsExAnimation())
         {
             if (_spriteAnimation != null)
             {
-                p_result = _spriteAnimation.GetAnimation(p_animation).length;
+                length = _spriteAnimation.GetAnimation(p_animation).length;
             }
         }
         else
         {
             if (IsEnemyAnimation)
             {
-                p_result = _animationDefault[p_animation].length;
+                length = _animationDefault[p_animation].length;
             }
             else
             {
-                p_result = _animationFriend[p_animation].length;
+                length = _animationFriend[p_animation].length;
             }
         }
 
-        return p_result;
+        return length;
     }
     
     public string GetAnimationState(CharacterAnimation.CharacterAnimationState p_state)
     {
-        string p_result = string.Empty; 
-
-        foreach (CharacterAnimation p_animation in _animations)
+        foreach (CharacterAnimation characterAnimation in _animations)
         {
-            if (p_animation.State == p_state)
+            if (characterAnimation.State == p_state)
             {
-                p_result = p_animation.AnimationClipName;
-                return p_result; 
+                return characterAnimation.AnimationClipName;
             }
         }
 
-        return p_result;
+        return string.Empty;
     }
 
     public void SetAnimationName(CharacterAnimation.CharacterAnimationState p_state, string p_animation)
     {
-        foreach (CharacterAnimation _animation in _animations)
+        foreach (CharacterAnimation characterAnimation in _animations)
         {
-            if (_animation.State == p_state)
+            if (characterAnimation.State == p_state)
             {
-                _animation.AnimationClipName = p_animation;
+                characterAnimation.AnimationClipName = p_animation;
             }
         }
     }
@@ -271,7 +268,6 @@ public class CharacterAnimationController : MonoBehaviour {
 
     private string GetAnimationSound(CharacterAnimation.CharacterAnimationState p_state)
     {
-        string p_result = string.Empty;
-        return p_result;
+        return string.Empty;
     }
 }
