@@ -335,11 +335,11 @@ public class Character : MonoBehaviour
         _charactersInRange = new HashSet<Character>();
         _ignoredCharactersInRange = new HashSet<Character>();
         _engageChance = new Dictionary<CharacterType, float>();
-        _engageChance[CharacterType.Base] = (bool)AttackBasic ? AttackBasic.EngageChanceBase : 1.0f;
-        _engageChance[CharacterType.Boss] = (bool)AttackBasic ? AttackBasic.EngageChanceBoss : 1.0f;
-        _engageChance[CharacterType.Hero] = (bool)AttackBasic ? AttackBasic.EngageChanceHero : 1.0f;
-        _engageChance[CharacterType.Minion] = (bool)AttackBasic ? AttackBasic.EngageChanceMinion : 1.0f;
-        _engageChance[CharacterType.Tower] = (bool)AttackBasic ? AttackBasic.EngageChanceTower : 1.0f;
+        _engageChance[CharacterType.Base] = AttackBasic ? AttackBasic.EngageChanceBase : 1.0f;
+        _engageChance[CharacterType.Boss] = AttackBasic ? AttackBasic.EngageChanceBoss : 1.0f;
+        _engageChance[CharacterType.Hero] = AttackBasic ? AttackBasic.EngageChanceHero : 1.0f;
+        _engageChance[CharacterType.Minion] = AttackBasic ? AttackBasic.EngageChanceMinion : 1.0f;
+        _engageChance[CharacterType.Tower] = AttackBasic ? AttackBasic.EngageChanceTower : 1.0f;
         _engageChance[CharacterType.Undefined] = 1.0f;
         if (InitialAttackDelay >= 0.0001) { TurnOffAttack(InitialAttackDelay); }
 
@@ -379,9 +379,9 @@ public class Character : MonoBehaviour
 
         if (gameObject.layer != LayerMask.NameToLayer("Tower"))
         {
-            bool lflipRight = m_defaultRightOrientation && p_direction.x > 0;
-            AnimationController.Rotate(lflipRight);
-            RotatePivot(lflipRight);
+            bool flipRight = m_defaultRightOrientation && p_direction.x > 0;
+            AnimationController.Rotate(flipRight);
+            RotatePivot(flipRight);
         }
     }
     public void RotatePivot(bool p_flipRight)
@@ -409,10 +409,7 @@ public class Character : MonoBehaviour
 
             m_targetPosition = point;
         }
-        else
-        {
-        }
-            TargetCharacter  = p_Target;
+        TargetCharacter  = p_Target;
     }
     #endregion
     #region On Hit Actions
@@ -479,18 +476,18 @@ public class Character : MonoBehaviour
 
     public void ApplyAttackEffect(AttackData p_attackData = null)
     {
-        AttackData at_data = p_attackData == null ? m_CurrentAttackData : p_attackData;
-        if (at_data.AttackEffect != AttackData.Effect.NONE && at_data.AttackEffect != AttackData.Effect.SUMMON )
+        AttackData attackData = p_attackData == null ? m_CurrentAttackData : p_attackData;
+        if (attackData.AttackEffect != AttackData.Effect.NONE && attackData.AttackEffect != AttackData.Effect.SUMMON )
         {
             _isBuffed = true;
-            CurrentBuffEffect = at_data.AttackEffect;
+            CurrentBuffEffect = attackData.AttackEffect;
 
-            _buffEffectDuration = at_data.EffectDurationTime;
-            _buffEffectIntensity = at_data.AttackEffectIntensity;
+            _buffEffectDuration = attackData.EffectDurationTime;
+            _buffEffectIntensity = attackData.AttackEffectIntensity;
 
             _buffTime = 0;
 
-            if (at_data.AttackEffect == AttackData.Effect.SLOW && this.Feedback)
+            if (attackData.AttackEffect == AttackData.Effect.SLOW && this.Feedback)
             {
                 this.Feedback.PF("enable_slow");
             }
@@ -780,8 +777,7 @@ public class Character : MonoBehaviour
 
     public CharacterState GetCurrentState()
     {
-        CharacterState current = _fsm.CurrentState as CharacterState;
-        return current;
+        return _fsm.CurrentState as CharacterState;
     }
 
     public void ForceIdleState()
@@ -897,7 +893,7 @@ public class Character : MonoBehaviour
 
     private void FeedbackCameraShakeHigh()
     {
-        GameObject targetCamera = (GameController.Instance.CameraController as Component).gameObject;
+        GameObject targetCamera = GameController.Instance.CameraController.gameObject;
         FeedbackDispatcher fDispatcher = targetCamera.GetComponent<FeedbackDispatcher>();
         if (fDispatcher != null)
         {
@@ -907,7 +903,7 @@ public class Character : MonoBehaviour
 
     private void FeedbackCameraShakeMedium()
     {
-        GameObject targetCamera = (GameController.Instance.CameraController as Component).gameObject;
+        GameObject targetCamera = GameController.Instance.CameraController.gameObject;
         FeedbackDispatcher fDispatcher = targetCamera.GetComponent<FeedbackDispatcher>();
         if (fDispatcher != null)
         {
@@ -917,7 +913,7 @@ public class Character : MonoBehaviour
 
     private void FeedbackCameraShakeLow()
     {
-        GameObject targetCamera = (GameController.Instance.CameraController as Component).gameObject;
+        GameObject targetCamera = GameController.Instance.CameraController.gameObject;
         FeedbackDispatcher fDispatcher = targetCamera.GetComponent<FeedbackDispatcher>();
         if (fDispatcher != null)
         {

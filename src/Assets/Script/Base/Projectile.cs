@@ -97,19 +97,19 @@ public class Projectile : MonoBehaviour
 		if (_canUpdate)
 		{
 			// magic time : ^
-			float _time2=0;
+			float progress=0;
 			if (CurveHeight == 0)
 			{
-				_time2 = Mathf.Clamp(_time / TimeToHit, 0f, 1f);
-				transform.position = Vector3.Lerp(_startPosition, _targetPosition, _time2);
+				progress = Mathf.Clamp(_time / TimeToHit, 0f, 1f);
+				transform.position = Vector3.Lerp(_startPosition, _targetPosition, progress);
 				_targetPosition = _lastKnownHitPivot;
 			}
 			else
 			{
-				_time2 = _time / TimeToHit;
-				transform.position = _floorPosition + _direction * _time2;
+				progress = _time / TimeToHit;
+				transform.position = _floorPosition + _direction * progress;
 
-				float y = _time2+0.2f;
+				float y = progress+0.2f;
 				float y2 = Mathf.Pow(y,2);
 				float _realY = -y2 * CurveHeight + (y * CurveHeight) + _startPosition.y;
 				
@@ -125,7 +125,7 @@ public class Projectile : MonoBehaviour
 				
 			}
 			// if we travel the entire distance
-			if (_time2 >= 1f && _triggered == false)
+			if (progress >= 1f && _triggered == false)
 			{
 				gameObject.AddComponent<AutoDestroy>().TimeToDestroy = 0.3f;
 			}

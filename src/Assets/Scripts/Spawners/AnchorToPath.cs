@@ -32,13 +32,13 @@ public class AnchorToPath : MonoBehaviour
 			}
 			for (int j = 0; j <= 100; j++)
 			{
-				float distance = sections[i].Length * j / 100f;
-				float offset = Vector3.Distance(sections[i].GetAtPosition(distance), p_position);
-				if (offset < best)
+				float position = sections[i].Length * j / 100f;
+				float distance = Vector3.Distance(sections[i].GetAtPosition(position), p_position);
+				if (distance < best)
 				{
-					best = offset;
+					best = distance;
 					nearest = sections[i];
-					local = distance;
+					local = position;
 				}
 			}
 		}

@@ -151,7 +151,7 @@ public class Spawner : MonoBehaviour
 						a2p.SetNearestToPositionMinion(p_playerPosition, p_position);
 				}
 				if(characterComponent) {
-						var mover = character.GetComponent<MoveAlongPath>() as MoveAlongPath;
+						var mover = character.GetComponent<MoveAlongPath>();
 						if(mover) {
 								mover.Speed = characterComponent.Stats.Speed;
 						}

@@ -99,16 +99,16 @@ public class Tower : Character
 						return;
 				}
 
-				var m_dir = 1f;
+				var direction = 1f;
 
 				if(m_targetCharacter.transform.position.x < transform.position.x)
 				{
-						m_dir = -1f;
+						direction = -1f;
 				}
 
-				var perpendicular = transform.position - m_targetCharacter.transform.position;
+				var fromTarget = transform.position - m_targetCharacter.transform.position;
 
-				var targetAngle = Vector3.Angle(m_dir * transform.right, perpendicular);
+				var targetAngle = Vector3.Angle(direction * transform.right, fromTarget);
 				
 				
 
@@ -126,7 +126,7 @@ public class Tower : Character
 						targetAngle = -targetAngle;
 				}
 
-				Quaternion targetRotation = Quaternion.Euler(0,0,targetAngle);;
+				Quaternion targetRotation = Quaternion.Euler(0,0,targetAngle);
 
 				if (m_isEnemy) {
 						TowerEnemy.CannonPivot.localRotation = targetRotation;
@@ -245,10 +245,8 @@ public class Tower : Character
 						}
 				}
 				
-				foreach (var characterInRange in _charactersInRange)
+				foreach (var potentialTarget in _charactersInRange)
 				{
-						var potentialTarget = characterInRange;
-						
 						currentPriority = (usePriority ? AttackPriorityList.FindIndex(p => p == potentialTarget.SelfCharacterType) : 0);
 						if (currentPriority < 0 || currentPriority > highestPriority || potentialTarget == null) continue;
 						

@@ -189,18 +189,17 @@ public class Hero : Character
 		if(!tower.m_isEnemy)
 			return;
 		
-		var cTarget = tower as Character;
-		if(!IsValidTarget(cTarget, false))
+		if(!IsValidTarget(tower, false))
 			return;
 		
 		//if we select the same, try again
-		if(cTarget != m_targetCharacter)
+		if(tower != m_targetCharacter)
 		{
-			TargetCharacter = cTarget;
+			TargetCharacter = tower;
 			tower.Feedback.PF("tower_selected");
 			
 			if(_fsm.CurrentState != StateAttack || 
-				Vector3.Distance(cTarget.transform.position, transform.position) > CurrentStats.Range)
+				Vector3.Distance(tower.transform.position, transform.position) > CurrentStats.Range)
 					HandleAttackMove(m_targetCharacter.transform.position);
 		}		
 		else if(_fsm.CurrentState != StateAttack)
@@ -220,16 +219,15 @@ public class Hero : Character
 		if(!enemy.m_isEnemy)
 			return;
 		
-		var cTarget = enemy as Character;
-		if(!IsValidTarget(cTarget, false))
+		if(!IsValidTarget(enemy, false))
 			return;
 		
 		//if we select the same, try again
-		if(cTarget != m_targetCharacter)
+		if(enemy != m_targetCharacter)
 		{
-			TargetCharacter = cTarget;						
+			TargetCharacter = enemy;						
 			if(_fsm.CurrentState != StateAttack || 
-				Vector3.Distance(cTarget.transform.position, transform.position) > CurrentStats.Range)
+				Vector3.Distance(enemy.transform.position, transform.position) > CurrentStats.Range)
 					HandleAttackMove(m_targetCharacter.transform.position);
 		}		
 		else if(_fsm.CurrentState != StateAttack)
@@ -252,24 +250,23 @@ public class Hero : Character
 		if(!tower.m_isEnemy)
 			return;
 		
-		var cTarget = tower as Character;
-		if(!IsValidTarget(cTarget, false))
+		if(!IsValidTarget(tower, false))
 			return;
 		
 		if (GameController.Instance.WallIsUp) {			
-			HandleMove(cTarget.transform.position);
+			HandleMove(tower.transform.position);
 			return;
 		}
 		
 		//if we select the same, try again
-		if(cTarget != m_targetCharacter)
+		if(tower != m_targetCharacter)
 		{
-			TargetCharacter = cTarget;
+			TargetCharacter = tower;
 			if(tower.Feedback != null)
 				tower.Feedback.PF("base_selected");
 			
 			if(_fsm.CurrentState != StateAttack || 
-				Vector3.Distance(cTarget.transform.position, transform.position) > CurrentStats.Range)
+				Vector3.Distance(tower.transform.position, transform.position) > CurrentStats.Range)
 					HandleAttackMove(m_targetCharacter.transform.position);
 		}
 		else if(_fsm.CurrentState != StateAttack)
@@ -393,13 +390,13 @@ public class Hero : Character
 			TargetCharacter = GetAttackTarget();
 		}
 		//check if someone else is aggroing to us
-		else if(!m_forceAttack && m_targetCharacter.TargetCharacter != (Character)this)
+		else if(!m_forceAttack && m_targetCharacter.TargetCharacter != this)
 		{
 			//I can attack the target but someone else is attacked so on auto-attack 
 			//get the target attacked by someone else			
 			//likewise if by some change someone else will choose the same target overriding this				
 			var t = GetAttackTarget();		
-			if(t != null && t.TargetCharacter == (Character)this)
+			if(t != null && t.TargetCharacter == this)
 				TargetCharacter = t;			
 		}
 	}
@@ -433,7 +430,7 @@ public class Hero : Character
 			}
 			else
 			{				
-				if(Random.value <= _engageChance[potentialTarget.SelfCharacterType] || potentialTarget.TargetCharacter == (Character)this)				
+				if(Random.value <= _engageChance[potentialTarget.SelfCharacterType] || potentialTarget.TargetCharacter == this)				
 					_charactersInRange.Add(potentialTarget);					
 				else
 					_ignoredCharactersInRange.Add(potentialTarget);				
@@ -461,7 +458,7 @@ public class Hero : Character
 				continue;
 			}
 
-			float s = Vector3.Distance(potentialTarget.transform.position, transform.position);
+			float distance = Vector3.Distance(potentialTarget.transform.position, transform.position);
 			
 			if(potentialTarget.SelfCharacterType == CharacterType.Base)
 			{
@@ -469,7 +466,7 @@ public class Hero : Character
 				if (colliders != null)
 				{
 					var closestPoint = colliders[0].ClosestPointOnBounds(transform.position);
-					s = Vector3.Distance(closestPoint, transform.position);
+					distance = Vector3.Distance(closestPoint, transform.position);
 				}
 			}
 			
@@ -495,25 +492,25 @@ public class Hero : Character
 				currentAttackPriority = finalAttackPriority;
 				
 				target = potentialTarget;
-				closestDistance = s;
+				closestDistance = distance;
 				continue;
 			}
-			else if(potentialTarget.TargetCharacter == (Character)this) 
+			else if(potentialTarget.TargetCharacter == this) 
 			{
-				if(target.TargetCharacter != (Character)this)
+				if(target.TargetCharacter != this)
 				{
 					currentAttackPriority = finalAttackPriority;
 					
 					target = potentialTarget;
-					closestDistance = s;
+					closestDistance = distance;
 				}
 			}
-			else if(target.TargetCharacter != (Character)this && s < closestDistance) //found someone closer
+			else if(target.TargetCharacter != this && distance < closestDistance) //found someone closer
 			{
 				currentAttackPriority = finalAttackPriority;
 				
 				target = potentialTarget;
-				closestDistance = s;				
+				closestDistance = distance;				
 			}
 		}
 		
