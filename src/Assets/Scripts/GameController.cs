@@ -129,9 +129,9 @@ public class GameController : MonoBehaviour {
                 m_Instance = FindObjectOfType(typeof(GameController)) as GameController;
                 if (m_Instance == null)
                 {
-                    GameObject v_Instance = new GameObject("GameController");
-                    DontDestroyOnLoad(v_Instance);
-                    m_Instance = v_Instance.AddComponent(typeof(GameController)) as GameController;
+                    GameObject go = new GameObject("GameController");
+                    DontDestroyOnLoad(go);
+                    m_Instance = go.AddComponent(typeof(GameController)) as GameController;
                 }
             }
             return m_Instance;
@@ -254,21 +254,21 @@ public class GameController : MonoBehaviour {
         if (this.CurrentState != States.Play)
             return;
 
-        bool m_heroDeath = m_currentHeroActive.IsDead() || m_currentHeroActive.CurrentStats.Health <= 0;
+        bool heroDead = m_currentHeroActive.IsDead() || m_currentHeroActive.CurrentStats.Health <= 0;
 
 
         if (_cooldown < SwapCooldown || m_secondaryHero.CurrentStats.Health <= 0)
         {
-            if (!m_heroDeath)
+            if (!heroDead)
                 return;
         }
 
-        if (m_currentHeroActive.BlockingInput && !m_heroDeath)
+        if (m_currentHeroActive.BlockingInput && !heroDead)
             return;
 
         Vector3 pos = m_currentHeroActive.transform.position;
 
-        if (m_heroDeath)
+        if (heroDead)
         {
             m_currentHeroActive.BlockingInput = false;
         }
@@ -282,7 +282,7 @@ public class GameController : MonoBehaviour {
         m_currentHeroActive = GetCurrentHero();
         m_secondaryHero = GetSecondaryHero();
 
-        if (!m_heroDeath)
+        if (!heroDead)
         {
             m_currentHeroActive.transform.position = pos;
         }

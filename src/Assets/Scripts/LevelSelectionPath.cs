@@ -110,9 +110,7 @@ public class LevelSelectionPath : MonoBehaviour
 
     Vector3[] GetPath( )
     {
-		int arrayLength = Nodes.Length;
-        
-        Vector3[] path = new Vector3[arrayLength];
+        Vector3[] path = new Vector3[Nodes.Length];
         
         for(int i=0; i<Nodes.Length; i++)
         {

@@ -33,7 +33,7 @@ public class LevelSelectionScreen : MonoBehaviour
             GameObject button = Levels[i].Button.gameObject;
             GameObject ribbon = Levels[i].StarsRibbon;
 
-            if( m_numberStars[i] <= 0 )
+            if( m_numberStars[i] <= NumberStars.Zero )
             {
                 if( isNextLevel )
                     isNextLevel = false;
@@ -50,15 +50,15 @@ public class LevelSelectionScreen : MonoBehaviour
 
                 ribbon.SetActive( true );
                 
-                if( (int)m_numberStars[i] >= 1 )
+                if( m_numberStars[i] >= NumberStars.One )
                 {
                     ribbon.transform.FindChild("star_01").gameObject.SetActive(true);
                 }
-                if( (int)m_numberStars[i] >= 2 )
+                if( m_numberStars[i] >= NumberStars.Two )
                 {
                     ribbon.transform.FindChild("star_02").gameObject.SetActive(true);
                 }
-                if( (int)m_numberStars[i] >= 3 && m_completedAllMissions[i])
+                if( m_numberStars[i] >= NumberStars.Three && m_completedAllMissions[i])
                 {
                     ribbon.transform.FindChild("star_03").gameObject.SetActive(true);
                 }

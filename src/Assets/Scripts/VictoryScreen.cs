@@ -205,7 +205,7 @@ public class VictoryScreen : MonoBehaviour
         // ANIMATION PHASE 1 - MISSIONS 3 + 1 USELESS (FOR THE WINDOW TO DEAPPEAR)
         if (!m_animMissionFinished && m_waitTime <= 0f)
         {
-            float lerpTime = m_animMissionDuration / (float)3.0f;
+            float lerpTime = m_animMissionDuration / 3.0f;
             // Just take the 4th thing into account in order to smoothly change the panel
             string progress = String.Empty;
             string final;
@@ -363,7 +363,7 @@ public class VictoryScreen : MonoBehaviour
                 MinionKills.enabled = true;
             }
 
-            float result = Mathf.Lerp(0f, (float)m_minionsKilled, m_lerpHelper);
+            float result = Mathf.Lerp(0f, m_minionsKilled, m_lerpHelper);
             if (MinionKills.text != ( (int)result ).ToString())
             {
                 Feedback.Play("durations");
@@ -391,7 +391,7 @@ public class VictoryScreen : MonoBehaviour
                 GameScore.enabled = true;
             }
 
-            float result = Mathf.Lerp(0f, (float) m_finalScore, m_lerpHelper);
+            float result = Mathf.Lerp(0f, m_finalScore, m_lerpHelper);
             if (GameScore.text != ((int)result).ToString())
             {
                 Feedback.Play("score");

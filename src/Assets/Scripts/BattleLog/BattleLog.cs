@@ -179,9 +179,9 @@ public class BattleLog : MonoBehaviour
 
         LevelPicture.spriteName = Pictures[(int)m_level];
 
-        NumberStars score = LevelScoreController.Instance.GetNumberStars(m_level, m_levelScore);
+        NumberStars stars = LevelScoreController.Instance.GetNumberStars(m_level, m_levelScore);
 
-        switch (score)
+        switch (stars)
         {
             case NumberStars.One:
                 FolderStar01.spriteName = GameStrings.For[NumberStars.One];

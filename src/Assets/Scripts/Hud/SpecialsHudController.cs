@@ -122,15 +122,15 @@ public class SpecialsHudController : MonoBehaviour
 
     private void DisableUnlockAnimations()
     {
-        UITweener las = AttackHud1.GetComponent<UITweener>();
-        las.Play(true);
-        las.Reset();
-        las.enabled = false;
+        UITweener tween = AttackHud1.GetComponent<UITweener>();
+        tween.Play(true);
+        tween.Reset();
+        tween.enabled = false;
 
-        las = AttackHud2.GetComponent<UITweener>();
-        las.Play(true);
-        las.Reset();
-        las.enabled = false;
+        tween = AttackHud2.GetComponent<UITweener>();
+        tween.Play(true);
+        tween.Reset();
+        tween.enabled = false;
 
         AttackHud1.UnlockAnimation.SetActive(false);
         AttackHud2.UnlockAnimation.SetActive(false);

@@ -144,7 +144,7 @@ public class PauseScreen : MonoBehaviour
             PrimaryStrengthLabel.text = strength.ToString();
             PrimaryDefenseLabel.text = defense.ToString();
             PrimarySpeedLabel.text = speed.ToString();
-            PrimaryRangeLabel.text = range.ToString(); ;
+            PrimaryRangeLabel.text = range.ToString();
             PrimaryHealthLabel.text = health.ToString();
         }
 
@@ -185,7 +185,7 @@ public class PauseScreen : MonoBehaviour
             SecondaryStrengthLabel.text = strength.ToString();
             SecondaryDefenseLabel.text = defense.ToString();
             SecondarySpeedLabel.text = speed.ToString();
-            SecondaryRangeLabel.text = range.ToString(); ;
+            SecondaryRangeLabel.text = range.ToString();
             SecondaryHealthLabel.text = health.ToString();
         }
     }

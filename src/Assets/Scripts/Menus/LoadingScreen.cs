@@ -21,9 +21,9 @@ public class LoadingScreen : MonoBehaviour {
 		if(NumberOfHints <= 0){
 			NumberOfHints = 1;
 		}
-		int selector = (int)(UnityEngine.Random.Range(1f, (float)NumberOfHints));
-		string localize = "loadLevel_hint_" + selector.ToString("00");
-		LoadingHint.text = Localization.Localize(localize);
+		int selector = (int)(UnityEngine.Random.Range(1f, NumberOfHints));
+		string hintKey = "loadLevel_hint_" + selector.ToString("00");
+		LoadingHint.text = Localization.Localize(hintKey);
 
 	}
 	#endregion

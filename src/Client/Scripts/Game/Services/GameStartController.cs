@@ -278,9 +278,8 @@ public class GameStartController : MonoBehaviour
     {
         if (CameraPathIntro != null)
         {
-            float percentage;
-            percentage = CameraPathIntro.StartSection.Length * p_percentage;
-            Vector3 pos = CameraPathIntro.StartSection.GetAtPosition(percentage);
+            float pathPosition = CameraPathIntro.StartSection.Length * p_percentage;
+            Vector3 pos = CameraPathIntro.StartSection.GetAtPosition(pathPosition);
 
             _cameraController.SetMinimapCameraPosition(pos, false);
         }

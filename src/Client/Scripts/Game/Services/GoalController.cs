@@ -490,11 +490,11 @@ public class GoalController : MonoBehaviour
 
         Debug.Log("SHOW " + m_goalsUpdated.Count);
 
-        VictoryCondition tmpCon = m_goalsUpdated.Dequeue();
+        VictoryCondition condition = m_goalsUpdated.Dequeue();
 
-        m_goalDescription.text = GetOnlyDescription(tmpCon);
-        m_goalProgression.text = GetProgression(tmpCon);
-        m_goalSlider.fillAmount = GetProgressionPercentage(tmpCon);
+        m_goalDescription.text = GetOnlyDescription(condition);
+        m_goalProgression.text = GetProgression(condition);
+        m_goalSlider.fillAmount = GetProgressionPercentage(condition);
 
         //display
         isDisplaying = true;
