@@ -70,7 +70,6 @@ public class AchievementController : MonoBehaviour
 			Debug.Log("AchievementController has an achievement without a proper ID.");
 		}
 		
-		m_achievementsAcquired = Achievement.None;
 		m_achievementsAcquired = (Achievement)GameProfileController.Instance.Data.Achievements;
 	}
 	

@@ -131,7 +131,7 @@ public class GameEventController : MonoBehaviour
         {
             if (p_params == null)
             {
-                p_params = new object[0] { };
+                p_params = new object[0];
             }
 
             object[] newParams = new object[p_params.Length + 1];

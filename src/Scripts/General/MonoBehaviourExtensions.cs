@@ -11,16 +11,16 @@ internal static class MonoBehaviourExtensions
     public delegate void InvokeLaterFunc(params object[] parameters);
     public delegate void InvokeLaterFuncNoParams();
 
-    static IEnumerator InvokeLaterCR(YieldInstruction wall, InvokeLaterFunc func, params object[] parameters)
+    static IEnumerator InvokeLaterCR(YieldInstruction wait, InvokeLaterFunc func, params object[] parameters)
     {
-        yield return wall;
+        yield return wait;
 
         func(parameters);
     }
 
-    static IEnumerator InvokeLaterNoParamsCR(YieldInstruction wall, InvokeLaterFuncNoParams func)
+    static IEnumerator InvokeLaterNoParamsCR(YieldInstruction wait, InvokeLaterFuncNoParams func)
     {
-        yield return wall;
+        yield return wait;
 
         func();
     }
@@ -35,13 +35,13 @@ internal static class MonoBehaviourExtensions
         owner.StartCoroutine(InvokeLaterNoParamsCR(new WaitForSeconds(time), func));
     }
 
-    public static void InvokeLater(this MonoBehaviour owner, YieldInstruction wall, InvokeLaterFunc func, params object[] parameters)
+    public static void InvokeLater(this MonoBehaviour owner, YieldInstruction wait, InvokeLaterFunc func, params object[] parameters)
     {
-        owner.StartCoroutine(InvokeLaterCR(wall, func, parameters));
+        owner.StartCoroutine(InvokeLaterCR(wait, func, parameters));
     }
 
-    public static void InvokeLater(this MonoBehaviour owner, YieldInstruction wall, InvokeLaterFuncNoParams func)
+    public static void InvokeLater(this MonoBehaviour owner, YieldInstruction wait, InvokeLaterFuncNoParams func)
     {
-        owner.StartCoroutine(InvokeLaterNoParamsCR(wall, func));
+        owner.StartCoroutine(InvokeLaterNoParamsCR(wait, func));
     }
 }

@@ -452,8 +452,8 @@ public class SoundManager : MonoBehaviour
         p_source.gameObject.name = "available_audio";
         p_source.transform.parent = this.transform;
         p_source.transform.localPosition = Vector3.zero;
-        SoundVolumeControl curve = p_source.GetComponent<SoundVolumeControl>();
-        m_soundPool.Enqueue(curve);
+        SoundVolumeControl volumeControl = p_source.GetComponent<SoundVolumeControl>();
+        m_soundPool.Enqueue(volumeControl);
     }
 
     private IEnumerator StopSoundCR(string p_key)

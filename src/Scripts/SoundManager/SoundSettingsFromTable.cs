@@ -48,13 +48,13 @@ public class SoundSettingsFromTable : MonoBehaviour
             m_volumeControl = this.gameObject.AddComponent<SoundVolumeControl>(); 
         }
 
-	    SoundTableItem item1 = SoundManager.GetByKey(KeyInTable);
-		m_source.clip = item1.Clip;
+	    SoundTableItem tableItem = SoundManager.GetByKey(KeyInTable);
+		m_source.clip = tableItem.Clip;
 
 		if (m_volumeControl != null)
         {
-            m_volumeControl.Type = item1.Type;
-            m_volumeControl.Volume = item1.Volume;
+            m_volumeControl.Type = tableItem.Type;
+            m_volumeControl.Volume = tableItem.Volume;
 
 	        if (m_volumeControl.Muted == false)
 	        {
@@ -63,7 +63,7 @@ public class SoundSettingsFromTable : MonoBehaviour
         }
         else
         {
-            m_source.volume = item1.Volume;
+            m_source.volume = tableItem.Volume;
         }
     }
 }
