@@ -313,17 +313,17 @@ public class Section : MonoBehaviour
 		{
 			p_position = p_array.Length;
 		}
-		T[] array = new T[p_array.Length + 1];
+		T[] result = new T[p_array.Length + 1];
 		for (int i = 0; i < p_position; i++)
 		{
-			array[i] = p_array[i];
+			result[i] = p_array[i];
 		}
-		array[p_position] = p_value;
-		for (int j = p_position + 1; j < array.Length; j++)
+		result[p_position] = p_value;
+		for (int j = p_position + 1; j < result.Length; j++)
 		{
-			array[j] = p_array[j - 1];
+			result[j] = p_array[j - 1];
 		}
-		return array;
+		return result;
 	}
 	private T[] RemoveFromArray<T>(T[] p_array, T p_value)
 	{
@@ -332,16 +332,16 @@ public class Section : MonoBehaviour
 		{
 			return p_array;
 		}
-		T[] array = new T[p_array.Length - 1];
+		T[] result = new T[p_array.Length - 1];
 		for (int i = 0; i < index; i++)
 		{
-			array[i] = p_array[i];
+			result[i] = p_array[i];
 		}
 		for (int j = index; j < p_array.Length - 1; j++)
 		{
-			array[j] = p_array[j + 1];
+			result[j] = p_array[j + 1];
 		}
-		return array;
+		return result;
 	}
 	private T[] CleanArray<T>(T[] p_array)
 	{
