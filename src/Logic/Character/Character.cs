@@ -565,8 +565,7 @@ public class Character : MonoBehaviour
                 Collider[] cds = p_target.GetComponentsInChildren<Collider>();
                 if (cds != null)
                 {
-                    Vector3 vp = cds [0].ClosestPointOnBounds (transform.position);
-                    potentialPos = vp;
+                    potentialPos = cds [0].ClosestPointOnBounds (transform.position);
                 }
             }
 

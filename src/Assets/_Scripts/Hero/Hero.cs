@@ -545,9 +545,9 @@ public class Hero : Character
 			rc[0].gameObject.SetActive(false);
 		
 		//hide the life bar
-		var selectionElements = GetComponentsInChildren<LifeBar>(true);		
-		if(selectionElements.Length > 0 && selectionElements[0] != null)
-			selectionElements[0].gameObject.SetActive(false);
+		var lifeBars = GetComponentsInChildren<LifeBar>(true);		
+		if(lifeBars.Length > 0 && lifeBars[0] != null)
+			lifeBars[0].gameObject.SetActive(false);
 		
 		//reset the cooldown
 		float cooldown = GameController.Instance.ReturnToBaseDuration;
@@ -583,9 +583,9 @@ public class Hero : Character
 			rc[0].gameObject.SetActive(true);
 		
 		//show the life bar		
-		var selectionElements = GetComponentsInChildren<LifeBar>(true);		
-		if(selectionElements.Length > 0 && selectionElements[0] != null)
-			selectionElements[0].gameObject.SetActive(true);
+		var lifeBars = GetComponentsInChildren<LifeBar>(true);		
+		if(lifeBars.Length > 0 && lifeBars[0] != null)
+			lifeBars[0].gameObject.SetActive(true);
 	}
 	
 	//usually called on level start
