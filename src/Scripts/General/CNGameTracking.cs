@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class CNGameTracking : MonoBehaviour
 {
@@ -11,9 +10,6 @@ public class CNGameTracking : MonoBehaviour
 	public static bool CNPlay;
 
     private static float m_CNTimer = 0;
-
-    private static Dictionary<string, int> bl;
-    private static Dictionary<string, int> bm;
 
     public static void Track(string p_type)
     {

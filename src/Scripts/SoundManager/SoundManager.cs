@@ -390,30 +390,30 @@ public class SoundManager : MonoBehaviour
 			volumeControl.Type = item.Type;
             volumeControl.Volume = item.Volume;
 
-            AudioSource source2 = volumeControl.SourcesToConsider[0];
-            source2.clip = item.Clip;
-            source2.loop = item.Loop;
+            AudioSource followSource = volumeControl.SourcesToConsider[0];
+            followSource.clip = item.Clip;
+            followSource.loop = item.Loop;
 
-            source2.gameObject.name = GetSourceID(followKey);
+            followSource.gameObject.name = GetSourceID(followKey);
 
-            m_playingSoundsDictionary.Add(source2.gameObject.name, source2);
+            m_playingSoundsDictionary.Add(followSource.gameObject.name, followSource);
 
-            source2.Stop();
+            followSource.Stop();
 
             volumeControl.UpdateVolumes(true);
 
             source.PlayScheduled(AudioSettings.dspTime);
             source.SetScheduledEndTime(AudioSettings.dspTime + itemLength);
 
-            source2.PlayScheduled(AudioSettings.dspTime + itemLength);
+            followSource.PlayScheduled(AudioSettings.dspTime + itemLength);
 
             yield return new WaitForSeconds(itemLength);
             SoundStoppage(source);
 
             if (!item.Loop)
             {
-                yield return new WaitForSeconds(item.Clip.length / source2.pitch);
-                SoundStoppage(source2);
+                yield return new WaitForSeconds(item.Clip.length / followSource.pitch);
+                SoundStoppage(followSource);
             }
         }
     }
