@@ -86,9 +86,9 @@ public class AwesomeAutumn : AchievementCondition {
             return;
         }
         var scores = GameProfileController.Instance.Data.Scores;
-        var missionPlayed = GameProfileController.Instance.Data.CompletedAllMissions;
+        var completedAllMissions = GameProfileController.Instance.Data.CompletedAllMissions;
         for(int i = 0; i < 4; ++i) {
-            if(LevelScoreController.Instance.GetNumberStars(m_intToLevelName[i], scores[i]) == NumberStars.Three && missionPlayed[i]) {
+            if(LevelScoreController.Instance.GetNumberStars(m_intToLevelName[i], scores[i]) == NumberStars.Three && completedAllMissions[i]) {
                 m_threeStarSet.Remove(m_intToLevelName[i]);
             }
         }
@@ -145,9 +145,9 @@ public class WickedWinter : AchievementCondition {
             return;
         }
         var scores = GameProfileController.Instance.Data.Scores;
-        var missionPlayed = GameProfileController.Instance.Data.CompletedAllMissions;
+        var completedAllMissions = GameProfileController.Instance.Data.CompletedAllMissions;
         for(int i = 4; i < 8; ++i) {
-            if(LevelScoreController.Instance.GetNumberStars(m_intToLevelName[i], scores[i]) == NumberStars.Three && missionPlayed[i]) {
+            if(LevelScoreController.Instance.GetNumberStars(m_intToLevelName[i], scores[i]) == NumberStars.Three && completedAllMissions[i]) {
                 m_threeStarSet.Remove(m_intToLevelName[i]);
             }
         }

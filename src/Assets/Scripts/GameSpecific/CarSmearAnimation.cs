@@ -26,15 +26,15 @@ public class CarSmearAnimation : MonoBehaviour
 
     private void PlaySmearAnimation(Character.CharacterName p_character)
     {
-        string name = string.Empty;
+        string animationName = string.Empty;
         foreach (SmearAnimation smear in smearAnimations)
         {
             if (p_character == smear.CharacterName)
             {
-                name = smear.AnimationName;
+                animationName = smear.AnimationName;
                 break;
             }
         }
-        _currentAnimation.Play(name);
+        _currentAnimation.Play(animationName);
     }
 }
